@@ -1,0 +1,369 @@
+using Common;
+using Common.EventSystem;
+using Common.EventSystem.Streams;
+using Common.Model;
+using Common.Pack;
+using Common.Utils;
+using System;
+using UnityEngine;
+using Customer.Slob.Proxy;
+
+namespace Cave.Core
+{   
+	/// <summary>
+	/// Controller for one level: resets both players' per-level state, subscribes to the game
+	/// stream and drives the card timers. Every listener added here must be removed in Dispose, or
+	/// handlers keep firing after the level is left.
+	/// </summary>
+	public class ControllerSlob : IController
+	{ 
+
+		Main _main;  
+		bool _flagInputOff;
+		bool _flagMysteryBox;
+		
+		
+		public ControllerSlob (Main main,ViewPack viewPack)
+		{
+			_flagInputOff = false;
+			this._main = main;
+			
+			//Set GameObject
+			viewPack.MainGO = _main.gameObject;
+			
+			//Set player values
+			GameProgress.Player1Progress.LastWon = false;
+			GameProgress.Player1Progress.InTrash.Clear ();
+			GameProgress.Player1Progress.HoldedFood.Clear ();
+			// Each colour key is added exactly once after Clear; adding again without clearing
+			// would throw on a duplicate key.
+			GameProgress.Player1Progress.HoldedFood.Add (FoodType.Red, false);
+			GameProgress.Player1Progress.HoldedFood.Add (FoodType.Blue, false);
+			GameProgress.Player1Progress.HoldedFood.Add (FoodType.Green, false);
+			
+			GameProgress.Player2Progress.LastWon = false;
+			GameProgress.Player2Progress.InTrash.Clear ();
+			GameProgress.Player2Progress.HoldedFood.Clear ();
+			GameProgress.Player2Progress.HoldedFood.Add (FoodType.Red, false);
+			GameProgress.Player2Progress.HoldedFood.Add (FoodType.Blue, false);
+			GameProgress.Player2Progress.HoldedFood.Add (FoodType.Green, false);
+			
+			
+			// Touch listeners go first and game listeners last; the first card is only scheduled
+			// after all three are wired.
+			InitTouchManager ();
+			InitViewManager (viewPack);
+			InitGameManager ();
+			
+			
+			_main.StartCoroutine (
+				Utils.SetTimer (GameProgress.TimeDelayStartAction, GameProxy.GameNextCard));
+			
+		}
+		
+		
+		//TOUCH MANAGER
+		void InitTouchManager ()
+		{
+			
+			GameStream.AddEventListener (GameStreamEvent.TOUCH_SHOUT, ETouchManager);
+			GameStream.AddEventListener (GameStreamEvent.TOUCH_PULL, ETouchManager);			
+			
+		}
+		
+		void ETouchManager (BaseEvent e)
+		{
+		
+			 
+			// The cast assumes every event on these types is a StreamEvent; any other event gives
+			// null and throws on Data.
+			var data = (e as StreamEvent).Data;
+			
+			switch ((GameStreamEvent)e.Type)
+			{
+				case GameStreamEvent.TOUCH_SHOUT:
+				
+					// Shout is ignored while input is off, but the mystery box check below still
+					// runs, so a press during a box reaches OnMysteryBoxPress.
+					if (!_flagInputOff)
+					{
+					 	GameProxy.OnShout((Players)data);
+					 	GameProgress.Sounds.PlaySound("Tap");
+					 }
+					 
+					 if(_flagMysteryBox)
+					 	GameProxy.OnMysteryBoxPress((Players)data);
+					
+					break;
+				
+				
+				case GameStreamEvent.TOUCH_PULL:
+					
+					// The lever pull is handed to the PlayMaker FSM on the Main object; that
+					// object must carry a PlayMakerFSM component.
+					_main.GetComponent<PlayMakerFSM> ().Fsm.Event ("LeverOff");
+					
+					break;
+			}
+		
+		
+		}//END Event
+		
+		
+		
+		
+		 //VIEW MANAGER
+		void InitViewManager (ViewPack viewPack)
+		{
+
+			ViewProxy.Init(viewPack);
+			
+			GameStream.AddEventListener (GameStreamEvent.MESSAGE_SHOW, EViewMananger);
+			GameStream.AddEventListener (GameStreamEvent.MESSAGE_HIDE, EViewMananger);
+			GameStream.AddEventListener (GameStreamEvent.CARDS_DOWN, EViewMananger);
+			GameStream.AddEventListener (GameStreamEvent.HAND_READY, EViewMananger);
+			GameStream.AddEventListener (GameStreamEvent.MYSTERY_READY, EViewMananger);
+			
+	
+		}
+		
+		void EViewMananger (BaseEvent e)
+		{
+			
+			 
+			var data = (e as StreamEvent).Data;
+			
+			switch ((GameStreamEvent)e.Type)
+			{
+				
+				case GameStreamEvent.MESSAGE_HIDE:
+					ViewProxy.HideSuggestionMessages ();
+					
+			
+				    // Data is the delay in seconds before the next card, so it must be a boxed
+				    // float; a boxed int or double throws on unboxing.
+				    _main.StartCoroutine (
+						Utils.SetTimer ((float)data, GameProxy.GameNextCard));
+				
+					break;
+				
+				case GameStreamEvent.MESSAGE_SHOW:
+					
+					// Data is a bool here: true blocks shouts while the message shows, false
+					// allows them.
+					_flagInputOff = (bool)data;
+					
+					break;
+				
+				
+				case GameStreamEvent.CARDS_DOWN:
+					
+					// Input is reopened at once, and the cards only go down after the delay
+					// carried in data.
+					_flagInputOff = false;
+							
+					_main.StartCoroutine (
+						Utils.SetTimer ((float)data, ViewProxy.CardsDown));
+					break;
+				
+				
+				
+				case GameStreamEvent.HAND_READY:
+					
+					GameProxy.OnHandDone((Players)data);
+					
+					break;
+					
+				case GameStreamEvent.MYSTERY_READY:
+				
+					GameProxy.SetMysteriesBox((MysteryBoxPack)data);
+							
+					// The mystery box runs for a fixed 8 seconds before StopMysteryBox is called.
+					_main.StartCoroutine (
+						Utils.SetTimer (8f, GameProxy.StopMysteryBox));
+				
+					break;
+			}
+		
+		}//END Event
+		
+		
+		
+		
+		//GAME MANAGER
+		void InitGameManager ()
+		{
+			
+			
+			 GameProxy.Init (_main);
+			
+			GameStream.AddEventListener (GameStreamEvent.CARD_READY, EGameManager);
+			GameStream.AddEventListener (GameStreamEvent.MESSAGE_BUILD, EGameManager);
+			GameStream.AddEventListener (GameStreamEvent.MESSAGE_WARNING, EGameManager);
+			GameStream.AddEventListener (GameStreamEvent.CHECK_SUCCESS, EGameManager);
+			GameStream.AddEventListener (GameStreamEvent.CHECK_WRONG, EGameManager);
+			GameStream.AddEventListener (GameStreamEvent.GUY_BUSY, EGameManager);
+			GameStream.AddEventListener (GameStreamEvent.RAT, EGameManager);
+			GameStream.AddEventListener (GameStreamEvent.RAT_DONE, EGameManager);
+			GameStream.AddEventListener (GameStreamEvent.HAND, EGameManager);
+			GameStream.AddEventListener (GameStreamEvent.MYSTERY_BUSY, EGameManager);
+			GameStream.AddEventListener (GameStreamEvent.MYSTERY_WON, EGameManager);
+		}
+		
+		void EGameManager (BaseEvent e)
+		{
+			
+			
+			 
+			var data = (e as StreamEvent).Data;
+			
+			switch ((GameStreamEvent)e.Type)
+			{
+				
+				case GameStreamEvent.CARD_READY:
+					
+					ViewProxy.HideMessages();
+				 	ViewProxy.BuildCard((GeneratedCard)data);
+				
+					break;
+				
+				case GameStreamEvent.MESSAGE_BUILD:
+					
+					ViewProxy.ShowMessage((MessPack)data);
+					break;
+				
+				case GameStreamEvent.MESSAGE_WARNING:
+					
+					ViewProxy.ShowMessageWarning((Players)data);
+					break;
+				
+				case GameStreamEvent.CHECK_SUCCESS:
+					
+					GameProgress.Sounds.PlaySound("Success");					
+					ViewProxy.ShowFoodChecks((ChecksPack)data);
+			 		break;
+				
+				case GameStreamEvent.CHECK_WRONG:
+				
+					GameProgress.Sounds.PlaySound("Wrong");
+					
+					ViewProxy.ToTrash((TrashPack)data);
+			 		break;
+				
+				case GameStreamEvent.GUY_BUSY:
+					
+					ViewProxy.ExtractByTrash((Players)data);
+			 		break;
+				
+				
+				case GameStreamEvent.RAT:
+					
+					ViewProxy.OnRat((RatPack)data);
+			 		break;
+				
+				
+				
+				case GameStreamEvent.RAT_DONE:
+				
+					// This stops every coroutine on Main, including pending card and cards-down
+					// timers, so nothing fires after the win.
+					_main.StopAllCoroutines();
+					
+					_flagInputOff = true;
+					
+					if((Players)data == Players.Player1)
+					{
+						// The scene name must match a Customer enum member exactly, or Enum.Parse
+						// throws and the win is not recorded.
+						GameProgress.Player1Progress.CustomersDone.Add((Common.Model.Customer)System.Enum.Parse(typeof(Common.Model.Customer),Application.loadedLevelName));
+						GameProgress.Player1Progress.LastWon  = true;
+					}
+					else
+					{
+						GameProgress.Player2Progress.CustomersDone.Add((Common.Model.Customer)System.Enum.Parse(typeof(Common.Model.Customer),Application.loadedLevelName));
+						GameProgress.Player2Progress.LastWon  = true;
+					}
+					
+					// Both proxies are cleared before the end screen timer starts; the timer
+					// started just after is not affected by the StopAllCoroutines above.
+					ViewProxy.Erase();
+					GameProxy.Erase();
+					
+					
+					_main.StartCoroutine (
+					Utils.SetTimer (GameProgress.TimeDelayEndLevel, LoadEndScreen));
+					
+			 		break;
+					
+				case GameStreamEvent.HAND:
+				
+					ViewProxy.OnHand((HandPackGameSend)data);
+			 		break;
+				
+				
+				case GameStreamEvent.MYSTERY_BUSY:
+					
+					// Pending card timers are stopped while the box is out; they are not restarted
+					// here, so play resumes only through the next timer started by the view or
+					// game events.
+					_main.StopAllCoroutines();
+					_flagMysteryBox = true;
+					_flagInputOff = true;
+					ViewProxy.RetrieveMysteryBox();
+			 		break;
+					
+					
+				case GameStreamEvent.MYSTERY_WON:
+					
+					_flagMysteryBox = false;
+					// Input stays off after the box is won; it is reopened when a later CARDS_DOWN
+					// event arrives.
+					_flagInputOff = true;
+					
+					_main.StartCoroutine (
+						Utils.SetTimer ((float)data, ViewProxy.CardsDown));
+					
+			 		break;
+			}
+		
+		}//END Event
+
+
+		/// <summary>
+		/// Called by the timer after TimeDelayEndLevel once a player has won.
+		/// </summary>
+		void LoadEndScreen ()
+		{
+			Application.LoadLevel ("EndScreen");
+		}
+
+		/// <summary>
+		/// Removes every listener added in the three Init methods, for the same handler on each
+		/// type.
+		/// </summary>
+		public void Dispose ()
+		{
+			GameStream.RemoveEventListener (GameStreamEvent.TOUCH_SHOUT, ETouchManager);
+			GameStream.RemoveEventListener (GameStreamEvent.TOUCH_PULL, ETouchManager);			
+			GameStream.RemoveEventListener (GameStreamEvent.MESSAGE_SHOW, EViewMananger);
+			GameStream.RemoveEventListener (GameStreamEvent.MESSAGE_HIDE, EViewMananger);
+			GameStream.RemoveEventListener (GameStreamEvent.CARDS_DOWN, EViewMananger);
+			GameStream.RemoveEventListener (GameStreamEvent.CARD_READY, EGameManager);
+			GameStream.RemoveEventListener (GameStreamEvent.MESSAGE_BUILD, EGameManager);
+			GameStream.RemoveEventListener (GameStreamEvent.MESSAGE_WARNING, EGameManager);
+			GameStream.RemoveEventListener (GameStreamEvent.CHECK_SUCCESS, EGameManager);
+			GameStream.RemoveEventListener (GameStreamEvent.CHECK_WRONG, EGameManager);
+			GameStream.RemoveEventListener (GameStreamEvent.GUY_BUSY, EGameManager);
+			GameStream.RemoveEventListener (GameStreamEvent.RAT, EGameManager);
+			GameStream.RemoveEventListener (GameStreamEvent.RAT_DONE, EGameManager);
+			GameStream.RemoveEventListener (GameStreamEvent.HAND, EGameManager);
+			GameStream.RemoveEventListener (GameStreamEvent.HAND_READY, EViewMananger);
+			GameStream.RemoveEventListener (GameStreamEvent.MYSTERY_BUSY, EGameManager);
+			GameStream.RemoveEventListener (GameStreamEvent.MYSTERY_READY, EViewMananger);
+			GameStream.RemoveEventListener (GameStreamEvent.MYSTERY_WON, EGameManager);
+		}
+
+	}//END Class
+	
+	
+}//END Namespace
