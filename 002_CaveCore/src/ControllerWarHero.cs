@@ -4,7 +4,6 @@ using UnityEngine;
 using Common;
 using Common.Utils;
 using Common.Model;
-using Common.UI;
 using Common.Pack;
 using Common.EventSystem;
 using Common.EventSystem.Streams;

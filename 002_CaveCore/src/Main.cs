@@ -38,6 +38,8 @@ namespace Cave.Core
 
         public void Start()
         {
+            // A level's scene is named after its customer.
+            Init(Application.loadedLevelName);
         }
 
 

@@ -1,5 +1,6 @@
 using Common;
 using UnityEngine;
+using Model = Common.Model;
 
 namespace EndScreen
 {

@@ -7,6 +7,8 @@ using Common.Sounds;
 
 namespace Common
 {
+    using Customer = Common.Model.Customer;
+
     /// <summary>
     /// Класс, который хранит весь прогресс игры между сценами
     /// Сохраняется через DontDestroyOnLoad
@@ -42,6 +44,11 @@ namespace Common
         /// Время между концом уровня и стартом уровня
         /// </summary>
         public static float TimeDelayEndLevel = 3f;
+
+        /// <summary>
+        /// Время после дуэли за таинственную коробку до того, как карты уходят
+        /// </summary>
+        public static float TimeDelayPlayerMysteryBoxSuccess = 2f;
 
         /// <summary>
         /// Звуки игры

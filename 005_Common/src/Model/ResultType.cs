@@ -7,6 +7,10 @@ namespace Common.Model
     {
         Equal,
         Win,
-        Lose
+        Lose,
+
+        NoResult = Equal, Tie = Equal,
+        WinResult = Win,
+        LoseResult = Lose
     }
 }

@@ -5,6 +5,8 @@ namespace Common.Pack {
     public enum Players
     {
         Player1,
-        Player2
+        Player2,
+
+        PlayerOne = Player1
     }
 }

@@ -50,6 +50,11 @@ namespace Customer.Slob.Model.Logic
             "WarHero_LegOfHam"
         };
 
+        /// <summary>
+        /// Every customer's food, the Slob's first, each name beginning with its customer's name.
+        /// </summary>
+        internal readonly static List<string> FoodUrLs = GoodFoodUrLs.Values.Concat(BadFoodUrLs).ToList();
+
         readonly static List<string> TrapUrLs = new List<string>() { "Slob_TRAP_1" };
 
         /// <summary>

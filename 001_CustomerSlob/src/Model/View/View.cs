@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Common.EventSystem.Streams;
-using Common.GameProgress;
+using static Common.GameProgress;
 using Common.Model;
 using Common.Pack;
 using UnityEngine;
