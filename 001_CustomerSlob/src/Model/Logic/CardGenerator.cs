@@ -23,6 +23,11 @@ namespace Customer.Slob.Model.Logic
         /// </summary>
         const int ProcentGoodFood = 30;
 
+        /// <summary>
+        /// Share of rolls, out of 100, that give the trap card in a level that has one.
+        /// </summary>
+        const int ProcentTrap = 8;
+
         readonly static Dictionary<FoodType, string> GoodFoodUrLs = new Dictionary<FoodType, string>()
         {
             {FoodType.MilkShake, "Slob_MilkShake"},
@@ -58,6 +63,11 @@ namespace Customer.Slob.Model.Logic
         readonly static List<string> TrapUrLs = new List<string>() { "Slob_TRAP_1" };
 
         /// <summary>
+        /// Every trap card, each name beginning with its customer's name.
+        /// </summary>
+        readonly static List<string> AllTrapUrLs = TrapUrLs.ToList();
+
+        /// <summary>
         /// Trash, rat, hand and box shares grow by one per dealt card up to their caps (16, 10, 7,
         /// 2) and drop to zero when that card is dealt, so a repeat of the same special card grows
         /// likelier the longer it has been absent.
@@ -69,7 +79,10 @@ namespace Customer.Slob.Model.Logic
             _procentBox;
 
         /// <summary>
-        /// The trap share is not reset here; it stays 8 unless the trap list is empty.
+        /// Deals the loaded level's foods: the names beginning with its name, in the order they
+        /// stand, are its good food Food1 to Food3, every other customer's food is bad food, and so
+        /// with the trap cards. The trap share goes back to 8; Generate zeroes it when the level
+        /// has no trap card.
         /// </summary>
         public static void Reset()
         {
@@ -77,6 +90,17 @@ namespace Customer.Slob.Model.Logic
             _procentBox = 0;
             _procentRat = 0;
             _procentTrash = 0;
+            _procentTrap = ProcentTrap;
+
+            var prefix = Application.loadedLevelName + "_";
+            var ownFood = FoodUrLs.Where(url => url.StartsWith(prefix)).ToList();
+            GoodFoodUrLs.Clear();
+            for (var i = 0; i < ownFood.Count; i++)
+                GoodFoodUrLs.Add(FoodType.Food1 + i, ownFood[i]);
+            BadFoodUrLs.Clear();
+            BadFoodUrLs.AddRange(FoodUrLs.Except(ownFood));
+            TrapUrLs.Clear();
+            TrapUrLs.AddRange(AllTrapUrLs.Where(url => url.StartsWith(prefix)));
         }
 
         /// <summary>
