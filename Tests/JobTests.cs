@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Text.RegularExpressions;
 using Common;
 using Common.EventSystem.Streams;
 using Common.Model;
@@ -12,11 +11,6 @@ using static Play;
 /// <summary>The jobs of the game, each run from the Player's scenes, frames and touches.</summary>
 public class JobTests
 {
-    static int Count(string printed)
-    {
-        return Regex.Matches(Out.ToString(), "^" + printed + "$", RegexOptions.Multiline).Count;
-    }
-
     static bool Dealt()
     {
         return Events.Any(e => (GameStreamEvent)e.Type == GameStreamEvent.CreateCard);
@@ -46,7 +40,7 @@ public class JobTests
         GameProgress.ToMainMenu();
         Host.Frame();
         Assert.Same(progress, GameObject.FindGameObjectWithTag("GameProgress"));
-        Assert.Equal(1, Count("music MainMenu"));
+        Assert.Equal(1, Printed("music MainMenu"));
         Assert.Equal(417f, UnityEngine.Camera.main.orthographicSize);
     }
 
@@ -57,7 +51,7 @@ public class JobTests
         Touch(Players.Player1);
         var first = Application.loadedLevelName;
         Assert.True(GameProgress.LevelsPlayed[Enum.Parse<Common.Model.Customer>(first)]);
-        Assert.Equal(1, Count("music Game"));
+        Assert.Equal(1, Printed("music Game"));
         Host.Frame();
         Assert.True(Visible("Main/Player1MessArea/Intro"));
         Host.Wait(3.9f);
@@ -101,18 +95,20 @@ public class JobTests
         var good = Deal(c => c.GoodFood);
         Assert.StartsWith(customer + "_", good.Name());
         Touch(Players.Player2);
-        Assert.Equal(1, Count("sound Tap"));
-        Assert.Equal(1, Count("sound Success"));
+        Assert.Equal(1, Printed("sound Tap"));
+        Assert.Equal(1, Printed("sound Success"));
         Assert.Single(Progress(Players.Player2).HoldedFood, food => food.Value);
     }
 
-    [Fact]
-    public void A_mystery_box_press_starts_a_duel_that_more_taps_win_and_equal_taps_draw()
+    [Theory]
+    [InlineData("Slob", "Slob_MilkShake", FoodType.Food1)]
+    [InlineData("Kid", "Kid_Jelly", FoodType.Food3)]
+    public void A_mystery_box_press_starts_a_duel_that_more_taps_win_and_equal_taps_draw(string customer, string prize, FoodType slot)
     {
-        Level("Slob");
+        Level(customer);
         Deal(c => c.Food() == FoodType.MysteryBox);
         Touch(Players.Player2);
-        Assert.Equal(1, Count("sound MysteryBox"));
+        Assert.Equal(1, Printed("sound MysteryBox"));
         Assert.True(Visible("Main/Player1Area/MysteryBox/Countdown/3"));
         Host.Wait(3.1f);
         Assert.False(Visible("Main/Player1Area/MysteryBox/Countdown/1"));
@@ -120,14 +116,14 @@ public class JobTests
         Touch(Players.Player1);
         Touch(Players.Player1);
         Touch(Players.Player2);
-        Assert.Equal(3, Count("sound TapMysteryBox"));
+        Assert.Equal(3, Printed("sound TapMysteryBox"));
         Assert.True(Visible("Main/Player1Area/MysteryBox/Taps/2(Clone)"));
         Host.Wait(4.9f);
-        Assert.True(Visible("Main/Player1Area/Slob_MilkShake"));
+        Assert.True(Visible("Main/Player1Area/" + prize));
         Assert.Equal(MessTypes.TooLate, Messages(Players.Player2).Last());
         Host.Wait(1f);
-        Assert.True(Progress(Players.Player1).HoldedFood[FoodType.Food1]);
-        Assert.Equal(1, Count("sound Success"));
+        Assert.True(Progress(Players.Player1).HoldedFood[slot]);
+        Assert.Equal(1, Printed("sound Success"));
         Deal(c => true);
 
         Deal(c => c.Food() == FoodType.MysteryBox);
@@ -188,7 +184,7 @@ public class JobTests
         }.OrderBy(path => path), shown.OrderBy(path => path));
         Assert.True(Find("EndScreenManager/Player1/CustomersProfile/Slob").transform.localPosition.x <
                     Find("EndScreenManager/Player1/CustomersProfile/Kid").transform.localPosition.x);
-        Assert.Equal(1, Count("sound EndScreen"));
+        Assert.Equal(1, Printed("sound EndScreen"));
 
         Touch(Players.Player1);
         Assert.Contains(Application.loadedLevelName, new[] { "Family", "MovieStar", "Robber", "WarHero" });
@@ -210,7 +206,7 @@ public class JobTests
         Assert.True(Visible("EndScreenManager/Player2/Messages/YouWinTheGame"));
         Assert.True(Visible("EndScreenManager/Player1/Messages/Loser"));
         Assert.True(Visible("Buttons/MainMenu"));
-        Assert.Equal(1, Count("sound EndGame"));
+        Assert.Equal(1, Printed("sound EndGame"));
 
         Touch(Players.Player2);
         Assert.Equal("Intro", Application.loadedLevelName);

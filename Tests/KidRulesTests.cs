@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Common.Model;
 using Common.Pack;
+using UnityEngine;
 using Xunit;
 using static Play;
 
@@ -65,6 +66,8 @@ public class KidRulesTests
 
         Deal(c => c.Food() == FoodType.Rat);
         Touch(Players.Player2);
+        Host.Wait(0.6f);
+        Assert.NotEqual(0, Printed("sound Rat"));
         Assert.False(Progress(Players.Player1).HoldedFood[FoodType.Food3]);
         Assert.True(Progress(Players.Player1).HoldedFood[FoodType.Food2]);
 

@@ -80,6 +80,12 @@ static class Play
         return card.DataFood.ElementAt(0).Value;
     }
 
+    /// <summary>How often that line was printed.</summary>
+    public static int Printed(string line)
+    {
+        return Out.ToString().Split('\n').Count(printed => printed == line);
+    }
+
     public static bool Visible(string path)
     {
         return Host.VisibleSprites().Contains(path);

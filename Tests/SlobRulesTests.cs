@@ -27,7 +27,7 @@ public class SlobRulesTests
         Assert.False(Progress(Players.Player2).HoldedFood[card.Food()]);
         Assert.Equal(new[] { MessTypes.YouFailed }, Messages(Players.Player1, since));
         Assert.Equal(new[] { MessTypes.TooLate }, Messages(Players.Player2, since));
-        Assert.Contains("sound Success", Out.ToString());
+        Assert.NotEqual(0, Printed("sound Success"));
         Assert.True(Visible("Main/Player1Checks/Check" + (int)card.Food()));
         Assert.False(Visible("Main/Player2Checks/Check" + (int)card.Food()));
     }
@@ -43,7 +43,7 @@ public class SlobRulesTests
         Touch(Players.Player2);
 
         Assert.Equal(MessTypes.YouWon, Messages(Players.Player2).Last());
-        Assert.Contains("sound Served", Out.ToString());
+        Assert.NotEqual(0, Printed("sound Served"));
         Assert.Equal(new[] { Common.Model.Customer.Slob }, Progress(Players.Player2).CustomersDone);
         Assert.True(Progress(Players.Player2).LastWon);
         Host.Wait(2.9f);
@@ -60,7 +60,7 @@ public class SlobRulesTests
         Touch(Players.Player1);
         Host.Wait(0.5f);
         Assert.Equal(MessTypes.Trash, Messages(Players.Player1).Last());
-        Assert.Contains("sound Wrong", Out.ToString());
+        Assert.NotEqual(0, Printed("sound Wrong"));
         Assert.True(Visible("Main/Player1TrashArea/" + bad.Name() + "_1"));
 
         Progress(Players.Player1).HoldedFood[FoodType.Food1] = true;
@@ -73,7 +73,7 @@ public class SlobRulesTests
         Deal(c => c.Food() == FoodType.BadFood && !c.TrashCard);
         Touch(Players.Player1);
         Assert.Equal(MessTypes.ToManyTrash, Messages(Players.Player1).Last());
-        Assert.Contains("sound Loser", Out.ToString());
+        Assert.NotEqual(0, Printed("sound Loser"));
         Assert.Equal(new[] { Common.Model.Customer.Slob }, Progress(Players.Player2).CustomersDone);
         Assert.Empty(Progress(Players.Player1).CustomersDone);
     }
@@ -99,7 +99,7 @@ public class SlobRulesTests
         Deal(c => c.TrashCard);
         Touch(Players.Player1);
         Assert.Empty(Progress(Players.Player1).InTrash);
-        Assert.Contains("sound UnTrash", Out.ToString());
+        Assert.NotEqual(0, Printed("sound UnTrash"));
         Assert.Equal(MessTypes.YouWon, Messages(Players.Player1).Last());
         Assert.False(Visible("Main/Player1MessArea/Warning"));
         Assert.Equal(new[] { Common.Model.Customer.Slob }, Progress(Players.Player1).CustomersDone);
@@ -120,7 +120,7 @@ public class SlobRulesTests
         Assert.True(Progress(Players.Player2).HoldedFood[FoodType.Food1]);
         Assert.False(Progress(Players.Player2).HoldedFood[FoodType.Food3]);
         Assert.Equal(MessTypes.YouFailed, Messages(Players.Player1).Last());
-        Assert.Contains("sound Rat", Out.ToString());
+        Assert.NotEqual(0, Printed("sound Rat"));
     }
 
     [Fact]
@@ -135,7 +135,7 @@ public class SlobRulesTests
         Touch(Players.Player1);
         Assert.True(Progress(Players.Player1).HoldedFood[FoodType.Food1]);
         Assert.False(Progress(Players.Player2).HoldedFood[FoodType.Food1]);
-        Assert.Contains("sound HandAction", Out.ToString());
+        Assert.NotEqual(0, Printed("sound HandAction"));
         Assert.Empty(Progress(Players.Player1).CustomersDone);
 
         Host.Wait(3.2f);
