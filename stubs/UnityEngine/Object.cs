@@ -72,7 +72,6 @@ namespace UnityEngine
         public Transform transform { get; }
         public GameObject gameObject { get { return this; } }
         public string tag { get; set; } = "Untagged";
-        public bool activeSelf { get { return Active; } }
 
         public bool activeInHierarchy
         {
