@@ -35,6 +35,14 @@ public class SharedPartsTests
 
         Assert.Equal(new[] { "global a", "typed a", "global b", "global a" }, calls);
         Assert.False(dispatcher.HasEventListener("a"));
+
+        EventCallback once = null;
+        once = e => { calls.Add("once"); dispatcher.RemoveEventListener("c", once); };
+        dispatcher.AddEventListener("c", once);
+        dispatcher.AddEventListener("c", typed);
+        dispatcher.DispatchEvent(new BaseEvent("c", null));
+        dispatcher.DispatchEvent(new BaseEvent("c", null));
+        Assert.Equal(new[] { "global c", "once", "typed c", "global c", "typed c" }, calls.Skip(4));
     }
 
     [Fact]

@@ -53,7 +53,7 @@ namespace Common.EventSystem
         /// </summary>
         public virtual void DispatchEvent(BaseEvent e)
         {
-            foreach (var listener in _globalListeners)
+            foreach (var listener in _globalListeners.ToArray())
             {
                 try
                 {
@@ -68,9 +68,9 @@ namespace Common.EventSystem
                 return;
             }
             var listeners = _listeners[e.Type];
-            // Enumerating the live list: a listener adding or removing for the same type during
-            // dispatch throws, and that exception is swallowed, skipping the rest.
-            foreach (var listener in listeners)
+            // Enumerating a copy: a listener adding or removing for the same type during dispatch
+            // changes only later dispatches.
+            foreach (var listener in listeners.ToArray())
             {
                 try
                 {

@@ -186,10 +186,10 @@ namespace Common.Model
         {
             Utils.Utils.ClearContainer(TapsContainer);
 
-            // Splits the count into tens and units: 27 gives 2 and 7. At 100 or more the tens
-            // index reaches 10, beyond a 10-element digit array.
-            var hundred = TouchCount >= 10 ? Mathf.FloorToInt(TouchCount / 10f) : 0;
-            var res = TouchCount - hundred * 10;
+            // Splits the count into tens and units: 27 gives 2 and 7. Two digits show at most 99,
+            // so from 99 taps on 99 is shown.
+            var hundred = TouchCount >= 10 ? Mathf.FloorToInt(System.Math.Min(TouchCount, 99) / 10f) : 0;
+            var res = System.Math.Min(TouchCount, 99) - hundred * 10;
             var go = Instantiate(TapsResource[res]) as GameObject;
             go.transform.parent = TapsContainer;
             go.transform.localEulerAngles = Vector3.zero;

@@ -12,6 +12,8 @@ namespace Common.Utils
     /// </summary>
     public static class Utils
     {
+        private static readonly Random Rng = new Random();
+
         /// <summary>
         /// Метод, который перемешивает список
         /// </summary>
@@ -24,9 +26,8 @@ namespace Common.Utils
             // has appeared once, so cost grows quickly with list size.
             var tempArray = new List<int>();
             var listLenght = list.Count;
-            // A new time-seeded System.Random per call; calls made within the same tick can
-            // produce identical orders.
-            var rng = new Random();
+            // One System.Random for every call, so shuffles made within the same tick differ.
+            var rng = Rng;
             int randNumb;
 
             while (tempArray.Count < listLenght)
