@@ -65,7 +65,7 @@ namespace Customer.Slob.Model.View {
             // While a steal is still being animated, no new cards are requested. OnHand clears
             // this flag and reports MoveChecksDone when it finishes.
             if (!_handAction) {
-                GameStream.DispatchEvent(GameStreamEvent.GenerateNewCards, 0.8f);
+                GameStream.DispatchEvent(GameStreamEvent.GenerateNewCards, 0.8f + _bonusTime);
             }
             // The delay added after a card is collected is reset for the next round.
             _bonusTime = 0;
@@ -136,7 +136,7 @@ namespace Customer.Slob.Model.View {
         private void AnimationUntrash(Transform container, Transform trash, float toPos) {
             var toImgCardDie = 0.5f;
             SlowDie(trash.FindChild("BG"), toImgCardDie);
-            iTween.MoveTo(trash.gameObject, iTween.Hash("x", toPos, "time", toImgCardDie, "easytype",
+            iTween.MoveTo(trash.gameObject, iTween.Hash("x", toPos, "time", toImgCardDie, "easetype",
                 iTween.EaseType.easeOutSine));
             // Cast copies the trash children into a list before SlowDie detaches them, so the loop
             // does not skip children while the hierarchy changes.
