@@ -21,8 +21,8 @@ namespace EndScreen
         }
 
         /// <summary>
-        /// Unknown message names fall back to Winner. Each message pops in by growing from zero to
-        /// full scale with an overshoot ease.
+        /// Unknown message names fall back to Winner. Each message pops in after a random delay of
+        /// 0.5 to 0.75 s by growing from zero to full scale with an overshoot ease.
         /// </summary>
         public void ShowMess(string messType)
         {
@@ -49,7 +49,7 @@ namespace EndScreen
             mess.enabled = true;
             mess.transform.localScale = Vector3.zero;
             iTween.ScaleTo(mess.gameObject,
-                iTween.Hash("scale", Vector3.one, "time", 0.5f, "easetype", iTween.EaseType.easeOutBack));
+                iTween.Hash("scale", Vector3.one, "time", 0.5f, "delay", delay, "easetype", iTween.EaseType.easeOutBack));
         }
     }
 }
