@@ -40,16 +40,16 @@ namespace Cave.Core
             GameProgress.Player1Progress.LastWon = false;
             GameProgress.Player1Progress.InTrash.Clear();
             GameProgress.Player1Progress.HoldedFood.Clear();
-            GameProgress.Player1Progress.HoldedFood.Add(FoodType.BANANA, false);
-            GameProgress.Player1Progress.HoldedFood.Add(FoodType.LEMON, false);
-            GameProgress.Player1Progress.HoldedFood.Add(FoodType.PIE, false);
+            GameProgress.Player1Progress.HoldedFood.Add(FoodType.Food1, false);
+            GameProgress.Player1Progress.HoldedFood.Add(FoodType.Food2, false);
+            GameProgress.Player1Progress.HoldedFood.Add(FoodType.Food3, false);
           
             GameProgress.Player2Progress.LastWon = false;
             GameProgress.Player2Progress.InTrash.Clear();
             GameProgress.Player2Progress.HoldedFood.Clear();
-            GameProgress.Player2Progress.HoldedFood.Add(FoodType.BANANA, false);
-            GameProgress.Player2Progress.HoldedFood.Add(FoodType.LEMON, false);
-            GameProgress.Player2Progress.HoldedFood.Add(FoodType.PIE, false);
+            GameProgress.Player2Progress.HoldedFood.Add(FoodType.Food1, false);
+            GameProgress.Player2Progress.HoldedFood.Add(FoodType.Food2, false);
+            GameProgress.Player2Progress.HoldedFood.Add(FoodType.Food3, false);
          
             // Listeners are registered before the timed first card so no early stream event is
             // missed.

@@ -42,18 +42,18 @@ namespace Cave.Core
 			// Cleared before adding so the three food slots start unheld and each key is added
 			// only once on this fresh collection.
 			GameProgress.Player1Progress.HoldedFood.Clear();
-			GameProgress.Player1Progress.HoldedFood.Add(FoodType.MEAT, false);
-			GameProgress.Player1Progress.HoldedFood.Add(FoodType.SUBSTANCIOUS, false);
-			GameProgress.Player1Progress.HoldedFood.Add(FoodType.VEGETABLE, false);
+			GameProgress.Player1Progress.HoldedFood.Add(FoodType.Food1, false);
+			GameProgress.Player1Progress.HoldedFood.Add(FoodType.Food2, false);
+			GameProgress.Player1Progress.HoldedFood.Add(FoodType.Food3, false);
 			
 			// Player 2 gets the same reset as player 1, so neither player starts flagged as the
 			// last winner.
 			GameProgress.Player2Progress.LastWon = false;
 			GameProgress.Player2Progress.InTrash.Clear();
 			GameProgress.Player2Progress.HoldedFood.Clear();
-			GameProgress.Player2Progress.HoldedFood.Add(FoodType.MEAT, false);
-			GameProgress.Player2Progress.HoldedFood.Add(FoodType.SUBSTANCIOUS, false);
-			GameProgress.Player2Progress.HoldedFood.Add(FoodType.VEGETABLE, false);
+			GameProgress.Player2Progress.HoldedFood.Add(FoodType.Food1, false);
+			GameProgress.Player2Progress.HoldedFood.Add(FoodType.Food2, false);
+			GameProgress.Player2Progress.HoldedFood.Add(FoodType.Food3, false);
 			
 			// initialize touches manager
 			InitTouchManager();

@@ -35,18 +35,18 @@ namespace Cave.Core
 			GameProgress.Player1Progress.LastWon = false;
 			GameProgress.Player1Progress.InTrash.Clear ();
 			GameProgress.Player1Progress.HoldedFood.Clear ();
-			// Each colour key is added exactly once after Clear; adding again without clearing
+			// Each food key is added exactly once after Clear; adding again without clearing
 			// would throw on a duplicate key.
-			GameProgress.Player1Progress.HoldedFood.Add (FoodType.Red, false);
-			GameProgress.Player1Progress.HoldedFood.Add (FoodType.Blue, false);
-			GameProgress.Player1Progress.HoldedFood.Add (FoodType.Green, false);
+			GameProgress.Player1Progress.HoldedFood.Add (FoodType.Food1, false);
+			GameProgress.Player1Progress.HoldedFood.Add (FoodType.Food2, false);
+			GameProgress.Player1Progress.HoldedFood.Add (FoodType.Food3, false);
 			
 			GameProgress.Player2Progress.LastWon = false;
 			GameProgress.Player2Progress.InTrash.Clear ();
 			GameProgress.Player2Progress.HoldedFood.Clear ();
-			GameProgress.Player2Progress.HoldedFood.Add (FoodType.Red, false);
-			GameProgress.Player2Progress.HoldedFood.Add (FoodType.Blue, false);
-			GameProgress.Player2Progress.HoldedFood.Add (FoodType.Green, false);
+			GameProgress.Player2Progress.HoldedFood.Add (FoodType.Food1, false);
+			GameProgress.Player2Progress.HoldedFood.Add (FoodType.Food2, false);
+			GameProgress.Player2Progress.HoldedFood.Add (FoodType.Food3, false);
 			
 			
 			// Touch listeners go first and game listeners last; the first card is only scheduled

@@ -45,16 +45,16 @@ namespace Cave.Core
 			Common.GameProgress.Player1Progress.LastWon = false;
 			Common.GameProgress.Player1Progress.InTrash.Clear ();
 			Common.GameProgress.Player1Progress.HoldedFood.Clear ();
-			Common.GameProgress.Player1Progress.HoldedFood.Add (FoodType.FoodFruit, false);
-			Common.GameProgress.Player1Progress.HoldedFood.Add (FoodType.FoodBurger, false);
-			Common.GameProgress.Player1Progress.HoldedFood.Add (FoodType.FoodVegetable, false);
+			Common.GameProgress.Player1Progress.HoldedFood.Add (FoodType.Food1, false);
+			Common.GameProgress.Player1Progress.HoldedFood.Add (FoodType.Food2, false);
+			Common.GameProgress.Player1Progress.HoldedFood.Add (FoodType.Food3, false);
 
 			Common.GameProgress.Player2Progress.LastWon = false;
 			Common.GameProgress.Player2Progress.InTrash.Clear ();
 			Common.GameProgress.Player2Progress.HoldedFood.Clear ();
-			Common.GameProgress.Player2Progress.HoldedFood.Add (FoodType.FoodFruit, false);
-			Common.GameProgress.Player2Progress.HoldedFood.Add (FoodType.FoodBurger, false);
-			Common.GameProgress.Player2Progress.HoldedFood.Add (FoodType.FoodVegetable, false);
+			Common.GameProgress.Player2Progress.HoldedFood.Add (FoodType.Food1, false);
+			Common.GameProgress.Player2Progress.HoldedFood.Add (FoodType.Food2, false);
+			Common.GameProgress.Player2Progress.HoldedFood.Add (FoodType.Food3, false);
 
 			// The listeners must be registered before the first card timer starts, or the first
 			// GAME_NEXT_CARD could arrive with no handler.
@@ -207,7 +207,7 @@ namespace Cave.Core
 				// Input is then closed for good.
 				_main.StopAllCoroutines();
 				_flagInputOff = true;
-				if ((Players)data == Players.PlayerOne) {
+				if ((Players)data == Players.Player1) {
 					// Records the won customer by parsing the loaded scene name as a Customer enum
 					// value. Enum.Parse throws if the scene name matches no value, so each level
 					// scene must be named after its customer.

@@ -7,10 +7,6 @@ namespace Common.Model
     {
         Equal,
         Win,
-        Lose,
-
-        NoResult = Equal, Tie = Equal,
-        WinResult = Win,
-        LoseResult = Lose
+        Lose
     }
 }

@@ -5,8 +5,6 @@ namespace Common.Pack {
     public enum Players
     {
         Player1,
-        Player2,
-
-        PlayerOne = Player1
+        Player2
     }
 }

@@ -92,13 +92,13 @@ namespace Customer.Kid.Model.Logic
         {
             // Returns before any press flag is set, so a mystery box card never marks a player as
             // having pressed. Either player's press starts the duel.
-            if (_currentCard.DataFood.ElementAt(0).Key == FoodType.MysteriesBox)
+            if (_currentCard.DataFood.ElementAt(0).Key == FoodType.MysteryBox)
             {
                 GameStream.DispatchEvent(GameStreamEvent.MysteryBoxAppeared, null);
                 return;
             }
 
-            FoodType newHeldedFood = FoodType.None;
+            FoodType newHeldedFood = FoodType.Empty;
 
             var wrongFood = false;
 
@@ -115,8 +115,8 @@ namespace Customer.Kid.Model.Logic
                     // other branches.
                     wrongFood = _currentCard.GoodFood;
 
-                    if (Player1Progress.HoldedFood[FoodType.FirstFood] && Player1Progress.HoldedFood[FoodType.SecondFood] &&
-                        Player1Progress.HoldedFood[FoodType.ThirdFood])
+                    if (Player1Progress.HoldedFood[FoodType.Food1] && Player1Progress.HoldedFood[FoodType.Food2] &&
+                        Player1Progress.HoldedFood[FoodType.Food3])
                     {
                         wrongFood = false;
                     }
@@ -127,14 +127,14 @@ namespace Customer.Kid.Model.Logic
                         if (!_player2Press)
                         {
                             // Checks run in order and the last missing slot wins. Holding nothing
-                            // gives ThirdFood first; holding only ThirdFood gives SecondFood;
-                            // holding ThirdFood and SecondFood gives FirstFood.
-                            if (!Player1Progress.HoldedFood[FoodType.FirstFood]) newHeldedFood = FoodType.FirstFood;
-                            if (!Player1Progress.HoldedFood[FoodType.SecondFood]) newHeldedFood = FoodType.SecondFood;
-                            if (!Player1Progress.HoldedFood[FoodType.ThirdFood]) newHeldedFood = FoodType.ThirdFood;
+                            // gives Food3 first; holding only Food3 gives Food2; holding Food3
+                            // and Food2 gives Food1.
+                            if (!Player1Progress.HoldedFood[FoodType.Food1]) newHeldedFood = FoodType.Food1;
+                            if (!Player1Progress.HoldedFood[FoodType.Food2]) newHeldedFood = FoodType.Food2;
+                            if (!Player1Progress.HoldedFood[FoodType.Food3]) newHeldedFood = FoodType.Food3;
 
-                            // Line 84 ensures at least one slot is missing here, so newHeldedFood
-                            // is never None at this point.
+                            // The all-held check above ensures at least one slot is missing here,
+                            // so newHeldedFood is never Empty at this point.
                             Player1Progress.HoldedFood[newHeldedFood] = true;
 
                             GameStream.DispatchEvent(GameStreamEvent.CheckProgress, new ChecksPack {Food = newHeldedFood, Player = Players.Player1});
@@ -212,19 +212,19 @@ namespace Customer.Kid.Model.Logic
                         {
                             if (!_player2Press)
                             {
-                                FoodType dropFood = FoodType.None;
+                                FoodType dropFood = FoodType.Empty;
 
                                 // Takes the last held entry in the dictionary's enumeration order
-                                // of the other player. When nothing is held, dropFood stays None.
+                                // of the other player. When nothing is held, dropFood stays Empty.
                                 foreach (var item in Player2Progress.HoldedFood.Where(item => item.Value))
                                 {
                                     dropFood = item.Key;
                                 }
 
-                                if(dropFood != FoodType.None)
+                                if(dropFood != FoodType.Empty)
                                     Player2Progress.HoldedFood[dropFood] = false;
 
-                                // Dispatched even when dropFood is None, so listeners must handle
+                                // Dispatched even when dropFood is Empty, so listeners must handle
                                 // a rat that takes nothing.
                                 GameStream.DispatchEvent(GameStreamEvent.RatDropFood, new RatPack {Player = Players.Player1, Food = dropFood});
                                 // The rat attack also ends this player's turn on the card with the
@@ -271,7 +271,7 @@ namespace Customer.Kid.Model.Logic
 
                     wrongFood = _currentCard.GoodFood;
 
-                    if (Player2Progress.HoldedFood[FoodType.FirstFood] && Player2Progress.HoldedFood[FoodType.SecondFood] && Player2Progress.HoldedFood[FoodType.ThirdFood])
+                    if (Player2Progress.HoldedFood[FoodType.Food1] && Player2Progress.HoldedFood[FoodType.Food2] && Player2Progress.HoldedFood[FoodType.Food3])
                     {
                         wrongFood = false;
                     }
@@ -280,9 +280,9 @@ namespace Customer.Kid.Model.Logic
                     {
                         if (!_player1Press)
                         {
-                            if (!Player2Progress.HoldedFood[FoodType.FirstFood]) newHeldedFood = FoodType.FirstFood;
-                            if (!Player2Progress.HoldedFood[FoodType.SecondFood]) newHeldedFood = FoodType.SecondFood;
-                            if (!Player2Progress.HoldedFood[FoodType.ThirdFood]) newHeldedFood = FoodType.ThirdFood;
+                            if (!Player2Progress.HoldedFood[FoodType.Food1]) newHeldedFood = FoodType.Food1;
+                            if (!Player2Progress.HoldedFood[FoodType.Food2]) newHeldedFood = FoodType.Food2;
+                            if (!Player2Progress.HoldedFood[FoodType.Food3]) newHeldedFood = FoodType.Food3;
 
                             Player2Progress.HoldedFood[newHeldedFood] = true;
 
@@ -350,14 +350,14 @@ namespace Customer.Kid.Model.Logic
                         {
                             if (!_player1Press)
                             {
-                                FoodType dropFood = FoodType.None;
+                                FoodType dropFood = FoodType.Empty;
 
                                 foreach (var item in Player1Progress.HoldedFood.Where(item => item.Value))
                                 {
                                     dropFood = item.Key;
                                 }
 
-                                if (dropFood != FoodType.None)
+                                if (dropFood != FoodType.Empty)
                                     Player1Progress.HoldedFood[dropFood] = false;
 
                                 GameStream.DispatchEvent(GameStreamEvent.RatDropFood, new RatPack { Player = Players.Player2, Food = dropFood });
@@ -454,8 +454,8 @@ namespace Customer.Kid.Model.Logic
             // of 2.
             if (_mysteryBoxPlayer1.TouchCount == _mysteryBoxPlayer2.TouchCount) //tie
             {
-                _mysteryBoxPlayer1.Deactivate(ResultType.Tie, null);
-                _mysteryBoxPlayer2.Deactivate(ResultType.Tie, null);
+                _mysteryBoxPlayer1.Deactivate(ResultType.Equal, null);
+                _mysteryBoxPlayer2.Deactivate(ResultType.Equal, null);
 
                 GameStream.DispatchEvent(GameStreamEvent.BlockKeyboard, new MessPack {MessType = MessTypes.MysteryTie, Player = Players.Player1});
                 GameStream.DispatchEvent(GameStreamEvent.BlockKeyboard, new MessPack {MessType = MessTypes.MysteryTie, Player = Players.Player2});

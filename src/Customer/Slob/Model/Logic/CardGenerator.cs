@@ -30,9 +30,9 @@ namespace Customer.Slob.Model.Logic
 
         readonly static Dictionary<FoodType, string> GoodFoodUrLs = new Dictionary<FoodType, string>()
         {
-            {FoodType.MilkShake, "Slob_MilkShake"},
-            {FoodType.Cheese, "Slob_Cheese"},
-            {FoodType.FriedChicken, "Slob_FriedChicken"}
+            {FoodType.Food1, "Slob_MilkShake"},
+            {FoodType.Food2, "Slob_Cheese"},
+            {FoodType.Food3, "Slob_FriedChicken"}
         };
 
         readonly static List<string> BadFoodUrLs = new List<string>()
@@ -142,7 +142,7 @@ namespace Customer.Slob.Model.Logic
             return new GeneratedCard()
                                    {
                                        DataFood =
-                                           new Dictionary<FoodType, string>(1) { { FoodType.Trash, TrashUrl } },
+                                           new Dictionary<FoodType, string>(1) { { FoodType.BadFood, TrashUrl } },
                                        TrashCard = true
                                    };
 
@@ -201,7 +201,7 @@ namespace Customer.Slob.Model.Logic
                 return new GeneratedCard
                            {
                                DataFood =
-                                   new Dictionary<FoodType, string>(1) { { FoodType.Trash, TrapUrLs[Random.Range(0, TrapUrLs.Count)] } }
+                                   new Dictionary<FoodType, string>(1) { { FoodType.BadFood, TrapUrLs[Random.Range(0, TrapUrLs.Count)] } }
                            };
             }
 
@@ -215,7 +215,7 @@ namespace Customer.Slob.Model.Logic
                     _procentTrash = 0;
                     return new GeneratedCard()
                                {
-                                   DataFood = new Dictionary<FoodType, string>(1) { { FoodType.Trash, TrashUrl } },
+                                   DataFood = new Dictionary<FoodType, string>(1) { { FoodType.BadFood, TrashUrl } },
                                    TrashCard = true
                                };
                 }
@@ -239,7 +239,7 @@ namespace Customer.Slob.Model.Logic
             if (rand > max && rand <= (max + _procentHand))
             {
                 var handPack = GameProgress.HandCheck();
-                const FoodType emptyFood = FoodType.None;
+                const FoodType emptyFood = FoodType.Empty;
                 if (handPack.Player1TakeFromPlayer2 != emptyFood || handPack.Player2TakeFromPlayer1 != emptyFood)
                 {
                     _procentHand = 0;
@@ -269,7 +269,7 @@ namespace Customer.Slob.Model.Logic
                            DataFood =
                                new Dictionary<FoodType, string>(1)
                                    {
-                                       { FoodType.Trash, BadFoodUrLs[Random.Range(0, BadFoodUrLs.Count)] }
+                                       { FoodType.BadFood, BadFoodUrLs[Random.Range(0, BadFoodUrLs.Count)] }
                                    }
                        };
         }

@@ -67,7 +67,7 @@ namespace Customer.Slob.Model.Logic
 
 
             // Открытие предметов у игроков
-            if (_currentCard.DataFood.ElementAt(0).Key == FoodType.FlyCh)
+            if (_currentCard.DataFood.ElementAt(0).Key == FoodType.Rat)
             {
                 GameStream.DispatchEvent(GameStreamEvent.MessToPlayer, new MessPack()
                 {
@@ -102,15 +102,15 @@ namespace Customer.Slob.Model.Logic
 
         /// <summary>
         /// This handles one tap on the current card and applies whichever rule the card triggers.
-        /// The checks run in a fixed order: the FlyF card, then edible food not yet held, then
+        /// The checks run in a fixed order: the mystery box, then edible food not yet held, then
         /// trash cards, then the steal card, then the swap card, and otherwise the card is added to
         /// the player's trash.
         /// </summary>
         internal void OnPlayerPress(Players pType)
         {
-            // A FlyF card skips the press flags and the player check entirely. Every tap on it,
-            // from either player, only forwards the fly task and changes no state.
-            if (_currentCard.DataFood.ElementAt(0).Key == FoodType.FlyF) //муха анонимно забирает жука
+            // A mystery box skips the press flags and the player check entirely. Every tap on it,
+            // from either player, only starts the duel and changes no state.
+            if (_currentCard.DataFood.ElementAt(0).Key == FoodType.MysteryBox) //муха анонимно забирает жука
             {
                 GameStream.DispatchEvent(GameStreamEvent.SendFlyTascToFly, null);
                 return;
@@ -240,7 +240,7 @@ namespace Customer.Slob.Model.Logic
                     else
                     {
                         // Дополняем мусорную еды или мету рюкзачка
-                        if (_currentCard.DataFood.ElementAt(0).Key == FoodType.FlyCh) // если у нас жук - мухоед, то вырывает у Игрока 2 жука
+                        if (_currentCard.DataFood.ElementAt(0).Key == FoodType.Rat) // если у нас жук - мухоед, то вырывает у Игрока 2 жука
                         {
                             if (!_player2Press)
                             {
@@ -472,7 +472,7 @@ namespace Customer.Slob.Model.Logic
                     else
                     {
                         // Дополняем мусорную еды или мету рюкзачка
-                        if (_currentCard.DataFood.ElementAt(0).Key == FoodType.FlyCh) // ворует жука
+                        if (_currentCard.DataFood.ElementAt(0).Key == FoodType.Rat) // ворует жука
                         {
                             if (!_player1Press)
                             {
@@ -698,8 +698,8 @@ namespace Customer.Slob.Model.Logic
             if (_mysteryBoxPlayer1.TouchCount == _mysteryBoxPlayer2.TouchCount)
             {
                 // продлеваем
-                _mysteryBoxPlayer1.Deactivate(ResultType.NoResult, null);
-                _mysteryBoxPlayer2.Deactivate(ResultType.NoResult, null);
+                _mysteryBoxPlayer1.Deactivate(ResultType.Equal, null);
+                _mysteryBoxPlayer2.Deactivate(ResultType.Equal, null);
                 GameStream.DispatchEvent(GameStreamEvent.MessToPlayer, new MessPack() // to developer
                 {
                     MessType = MessTypes.Draw,
@@ -718,8 +718,8 @@ namespace Customer.Slob.Model.Logic
             {
                 // Первый победил - разработчик
                 _currentCard = CardGenerator.GetSomeGoodies(Players.Player1);
-                _mysteryBoxPlayer1.Deactivate(ResultType.WinResult, _currentCard);
-                _mysteryBoxPlayer2.Deactivate(ResultType.LoseResult, null);
+                _mysteryBoxPlayer1.Deactivate(ResultType.Win, _currentCard);
+                _mysteryBoxPlayer2.Deactivate(ResultType.Lose, null);
                 GameStream.DispatchEvent(GameStreamEvent.MessToPlayer, new MessPack() // отдаем карточку
                 {
                     MessType = MessTypes.Looser,
@@ -737,8 +737,8 @@ namespace Customer.Slob.Model.Logic
             {
                 // Второй победил - пользователь
                 _currentCard = CardGenerator.GetSomeGoodies(Players.Player2);
-                _mysteryBoxPlayer2.Deactivate(ResultType.WinResult, _currentCard);
-                _mysteryBoxPlayer1.Deactivate(ResultType.LoseResult, null);
+                _mysteryBoxPlayer2.Deactivate(ResultType.Win, _currentCard);
+                _mysteryBoxPlayer1.Deactivate(ResultType.Lose, null);
                 GameStream.DispatchEvent(GameStreamEvent.MessToPlayer, new MessPack()
                 {
                     MessType = MessTypes.Looser,

@@ -20,9 +20,9 @@ namespace Customer.Slob.Model.View {
         private float _bonusTime;
         private bool _handAction;
         private readonly Dictionary<FoodType, int> _checkers = new Dictionary<FoodType, int>() {
-            {FoodType.Burger, 1},
-            {FoodType.Pizza, 2},
-            {FoodType.Snack, 3},
+            {FoodType.Food1, 1},
+            {FoodType.Food2, 2},
+            {FoodType.Food3, 3},
         };
 
         public View(ViewPack viewPack)
@@ -39,14 +39,14 @@ namespace Customer.Slob.Model.View {
             var plCard1 = UnityEngine.Object.Instantiate(tplCard) as GameObject;
             plCard1.name = pathToCards;
             plCard1.transform.parent = _viewPack.Player1Area.transform;
-            // Probiotics cards sit 20 units lower than other cards. Both players get the same
-            // offset, so the two layouts match.
-            plCard1.transform.localPosition = generatedCard.DataFood.ElementAt(0).Key == FoodType.Probiotics ? new Vector3(0, -20, 0) : Vector3.zero;
+            // BadFood cards (bad food, trap and trash) sit 20 units lower than other cards. Both
+            // players get the same offset, so the two layouts match.
+            plCard1.transform.localPosition = generatedCard.DataFood.ElementAt(0).Key == FoodType.BadFood ? new Vector3(0, -20, 0) : Vector3.zero;
             var plCard2 = UnityEngine.Object.Instantiate(tplCard) as GameObject;
             plCard2.name = pathToCards;
             plCard2.transform.parent = _viewPack.Player2Area.transform;
             plCard2.transform.localEulerAngles = new Vector3(0, 0, 0);
-            plCard2.transform.localPosition = generatedCard.DataFood.ElementAt(0).Key == FoodType.Probiotics ? new Vector3(0, -20, 0) : Vector3.zero;
+            plCard2.transform.localPosition = generatedCard.DataFood.ElementAt(0).Key == FoodType.BadFood ? new Vector3(0, -20, 0) : Vector3.zero;
             GameStream.DispatchEvent(GameStreamEvent.CreateNewCardsDone, TimeGenerateDelay);
         }
 
@@ -155,7 +155,7 @@ namespace Customer.Slob.Model.View {
             var show = new Color() {a = 1, b = 1, g = 1, r = 1};
             Transform myCheck = null;
             if (checksPack.Player == Players.Player1) {
-                // The check marker name comes from the food type. For example, Pizza maps to 2,
+                // The check marker name comes from the food type. For example, Food2 maps to 2,
                 // which gives "Check2". Food types missing from _checkers throw a
                 // KeyNotFoundException.
                 myCheck = _viewPack.Player1Checks.transform.FindChild("Check" + _checkers[checksPack.Food]);
@@ -235,7 +235,7 @@ namespace Customer.Slob.Model.View {
             Transform myCheck = null;
             // With no food, myCheck stays null. Then the card only fades where it is, through the
             // early return below.
-            if (ratPack.Food != FoodType.None) {
+            if (ratPack.Food != FoodType.Empty) {
                 if (ratPack.Player == Players.Player1) {
                     // The rat takes from the opponent, so player 1's rat targets player 2's
                     // markers and player 2's rat targets player 1's.
@@ -252,7 +252,7 @@ namespace Customer.Slob.Model.View {
                     break;
                 case Players.Player2:
                     plCard = _viewPack.Player2Area.GetChild(0);
-                    if (ratPack.Food != FoodType.None) {
+                    if (ratPack.Food != FoodType.Empty) {
                         plCard.parent = _viewPack.Player1Checks.transform;
                     }
                     break;
@@ -263,7 +263,7 @@ namespace Customer.Slob.Model.View {
                 return;
             }
             SlowDie(plCard.FindChild("BG"), factor);
-            if (ratPack.Food != FoodType.None) {
+            if (ratPack.Food != FoodType.Empty) {
                 iTween.MoveTo(plCard.gameObject, iTween.Hash("position", myCheck.localPosition, "time", factor, "islocal", true));
             }
             iTween.ScaleTo(plCard.gameObject,
