@@ -14,18 +14,6 @@ namespace Common.Pack {
 		RatAppears,
 		Warning,
 		Intro,
-		DeadHeat, /*Ничья*/
-
-		TrashCleared = Good, YouClearedTrash = Good, Hand = Good,
-		ToLow = AlreadyHave, YouMessedIt = AlreadyHave,
-		Looser = TooLate, YouHaveAllFood = TooLate,
-		MoreHolding = YouFailed, YouLose = YouFailed,
-		WinPoints = YouWon, YouWin = YouWon, Served = YouWon,
-		ToMutch = ToManyTrash, YouMessedItUp = ToManyTrash, Cheat = ToManyTrash,
-		YouDoNotHaveIt = Trash,
-		ShowDoor = TrashAppears, ItsTrash = TrashAppears, OnTrash = TrashAppears,
-		ShowFly = RatAppears, ItsRat = RatAppears, OnRat = RatAppears,
-		Start = Intro,
-		Draw = DeadHeat, MysteryTie = DeadHeat
+		DeadHeat /*Ничья*/
 	}
 }

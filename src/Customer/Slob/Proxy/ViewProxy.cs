@@ -61,7 +61,7 @@ namespace Customer.Slob.Proxy
         }
 
         /// <summary>
-        /// HideAll leaves the warning sprite as it is; ShowMessage with Hand or Served clears it.
+        /// HideAll leaves the warning sprite as it is; ShowMessage with Good or YouWon clears it.
         /// </summary>
         public static void HideMessages()
         {

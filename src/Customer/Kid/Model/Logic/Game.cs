@@ -11,7 +11,7 @@ namespace Customer.Kid.Model.Logic
     /// <summary>
     /// Core rules for one two-player round. Each card accepts one press per player, and only the
     /// first presser's action changes progress. A later press by the other player only gets the
-    /// YouHaveAllFood message.
+    /// TooLate message.
     /// </summary>
     public class Game
     {
@@ -73,14 +73,14 @@ namespace Customer.Kid.Model.Logic
             {
                 // Rat and trash cards send both players a message as soon as they appear, before
                 // anyone presses.
-                GameStream.DispatchEvent(GameStreamEvent.BlockKeyboard, new MessPack {MessType = MessTypes.ItsRat, Player = Players.Player1});
-                GameStream.DispatchEvent(GameStreamEvent.BlockKeyboard, new MessPack {MessType = MessTypes.ItsRat, Player = Players.Player2});
+                GameStream.DispatchEvent(GameStreamEvent.BlockKeyboard, new MessPack {MessType = MessTypes.RatAppears, Player = Players.Player1});
+                GameStream.DispatchEvent(GameStreamEvent.BlockKeyboard, new MessPack {MessType = MessTypes.RatAppears, Player = Players.Player2});
             }
 
             if (_currentCard.TrashCard)
             {
-                GameStream.DispatchEvent(GameStreamEvent.BlockKeyboard, new MessPack {MessType = MessTypes.ItsTrash, Player = Players.Player1});
-                GameStream.DispatchEvent(GameStreamEvent.BlockKeyboard, new MessPack {MessType = MessTypes.ItsTrash, Player = Players.Player2});
+                GameStream.DispatchEvent(GameStreamEvent.BlockKeyboard, new MessPack {MessType = MessTypes.TrashAppears, Player = Players.Player1});
+                GameStream.DispatchEvent(GameStreamEvent.BlockKeyboard, new MessPack {MessType = MessTypes.TrashAppears, Player = Players.Player2});
             }
         }
 
@@ -143,10 +143,10 @@ namespace Customer.Kid.Model.Logic
                             switch (p1Status)
                             {
                                 case WinType.Lose:
-                                    GameStream.DispatchEvent(GameStreamEvent.BlockKeyboard, new MessPack {MessType = MessTypes.YouLose, Player = Players.Player1});
+                                    GameStream.DispatchEvent(GameStreamEvent.BlockKeyboard, new MessPack {MessType = MessTypes.YouFailed, Player = Players.Player1});
                                     break;
                                 case WinType.Win:
-                                    GameStream.DispatchEvent(GameStreamEvent.BlockKeyboard, new MessPack {MessType = MessTypes.YouWin, Player = Players.Player1});
+                                    GameStream.DispatchEvent(GameStreamEvent.BlockKeyboard, new MessPack {MessType = MessTypes.YouWon, Player = Players.Player1});
                                     GameStream.DispatchEvent(GameStreamEvent.FruitDropped, Players.Player1);
                                     break;
                                 case WinType.WinTrashOn:
@@ -159,7 +159,7 @@ namespace Customer.Kid.Model.Logic
                         }
                         else
                         {
-                            GameStream.DispatchEvent(GameStreamEvent.BlockKeyboard, new MessPack {MessType = MessTypes.YouHaveAllFood, Player = Players.Player1});
+                            GameStream.DispatchEvent(GameStreamEvent.BlockKeyboard, new MessPack {MessType = MessTypes.TooLate, Player = Players.Player1});
                         }
                     }
                     else
@@ -184,28 +184,28 @@ namespace Customer.Kid.Model.Logic
                                         case WinType.Lose:
                                             // Lose here only means food is still missing, so the
                                             // player just hears that the trash was cleared.
-                                            GameStream.DispatchEvent(GameStreamEvent.BlockKeyboard, new MessPack {MessType = MessTypes.YouClearedTrash, Player = Players.Player1});
+                                            GameStream.DispatchEvent(GameStreamEvent.BlockKeyboard, new MessPack {MessType = MessTypes.Good, Player = Players.Player1});
                                             break;
                                         case WinType.Win:
-                                            GameStream.DispatchEvent(GameStreamEvent.BlockKeyboard, new MessPack {MessType = MessTypes.YouWin, Player = Players.Player1});
+                                            GameStream.DispatchEvent(GameStreamEvent.BlockKeyboard, new MessPack {MessType = MessTypes.YouWon, Player = Players.Player1});
                                             GameStream.DispatchEvent(GameStreamEvent.FruitDropped, Players.Player1);
                                             break;
                                         // Not reachable right after Clear, since CheckWin only
                                         // returns WinTrashOn with trash present.
                                         case WinType.WinTrashOn:
-                                            GameStream.DispatchEvent(GameStreamEvent.BlockKeyboard, new MessPack {MessType = MessTypes.YouClearedTrash, Player = Players.Player1});
+                                            GameStream.DispatchEvent(GameStreamEvent.BlockKeyboard, new MessPack {MessType = MessTypes.Good, Player = Players.Player1});
                                             break;
                                     }
                                 }
                                 else
                                 {
-                                    GameStream.DispatchEvent(GameStreamEvent.BlockKeyboard, new MessPack {MessType = MessTypes.YouHaveAllFood, Player = Players.Player1});
+                                    GameStream.DispatchEvent(GameStreamEvent.BlockKeyboard, new MessPack {MessType = MessTypes.TooLate, Player = Players.Player1});
                                 }
                             }
                             else
                             {
                                 // An empty-trash press that comes second gets no message at all.
-                                if (!_player2Press) GameStream.DispatchEvent(GameStreamEvent.BlockKeyboard, new MessPack {MessType = MessTypes.YouLose, Player = Players.Player1});
+                                if (!_player2Press) GameStream.DispatchEvent(GameStreamEvent.BlockKeyboard, new MessPack {MessType = MessTypes.YouFailed, Player = Players.Player1});
                             }
                         }
                         else if (_currentCard.DataFood.ElementAt(0).Key == FoodType.Rat)
@@ -228,12 +228,12 @@ namespace Customer.Kid.Model.Logic
                                 // a rat that takes nothing.
                                 GameStream.DispatchEvent(GameStreamEvent.RatDropFood, new RatPack {Player = Players.Player1, Food = dropFood});
                                 // The rat attack also ends this player's turn on the card with the
-                                // YouLose message.
-                                GameStream.DispatchEvent(GameStreamEvent.BlockKeyboard, new MessPack {MessType = MessTypes.YouLose, Player = Players.Player1});
+                                // YouFailed message.
+                                GameStream.DispatchEvent(GameStreamEvent.BlockKeyboard, new MessPack {MessType = MessTypes.YouFailed, Player = Players.Player1});
                             }
                             else
                             {
-                                GameStream.DispatchEvent(GameStreamEvent.BlockKeyboard, new MessPack {MessType = MessTypes.YouHaveAllFood, Player = Players.Player1});
+                                GameStream.DispatchEvent(GameStreamEvent.BlockKeyboard, new MessPack {MessType = MessTypes.TooLate, Player = Players.Player1});
                             }
                         }
 
@@ -249,15 +249,15 @@ namespace Customer.Kid.Model.Logic
                             // player, who is treated as the winner.
                             if (Player1Progress.InTrash.Count >= 4)
                             {
-                                GameStream.DispatchEvent(GameStreamEvent.BlockKeyboard, new MessPack {MessType = MessTypes.YouMessedItUp, Player = Players.Player1});
+                                GameStream.DispatchEvent(GameStreamEvent.BlockKeyboard, new MessPack {MessType = MessTypes.ToManyTrash, Player = Players.Player1});
                                 GameStream.DispatchEvent(GameStreamEvent.FruitDropped, Players.Player2);
                             }
                             else
                             {
-                                // Good food that was not needed reads as "messed it", and anything
-                                // else reads as "do not have it".
+                                // Good food that was not needed reads as AlreadyHave, and anything
+                                // else reads as Trash.
                                 GameStream.DispatchEvent(GameStreamEvent.BlockKeyboard,
-                                    new MessPack {MessType = _currentCard.GoodFood ? MessTypes.YouMessedIt : MessTypes.YouDoNotHaveIt, Player = Players.Player1});
+                                    new MessPack {MessType = _currentCard.GoodFood ? MessTypes.AlreadyHave : MessTypes.Trash, Player = Players.Player1});
                             }
                         }
                     }
@@ -292,10 +292,10 @@ namespace Customer.Kid.Model.Logic
                             switch (p2Status)
                             {
                                 case WinType.Lose:
-                                    GameStream.DispatchEvent(GameStreamEvent.BlockKeyboard, new MessPack {MessType = MessTypes.YouLose, Player = Players.Player2});
+                                    GameStream.DispatchEvent(GameStreamEvent.BlockKeyboard, new MessPack {MessType = MessTypes.YouFailed, Player = Players.Player2});
                                     break;
                                 case WinType.Win:
-                                    GameStream.DispatchEvent(GameStreamEvent.BlockKeyboard, new MessPack {MessType = MessTypes.YouWin, Player = Players.Player2});
+                                    GameStream.DispatchEvent(GameStreamEvent.BlockKeyboard, new MessPack {MessType = MessTypes.YouWon, Player = Players.Player2});
                                     GameStream.DispatchEvent(GameStreamEvent.FruitDropped, Players.Player2);
 
                                     break;
@@ -306,7 +306,7 @@ namespace Customer.Kid.Model.Logic
                         }
                         else
                         {
-                            GameStream.DispatchEvent(GameStreamEvent.BlockKeyboard, new MessPack {MessType = MessTypes.YouHaveAllFood, Player = Players.Player2});
+                            GameStream.DispatchEvent(GameStreamEvent.BlockKeyboard, new MessPack {MessType = MessTypes.TooLate, Player = Players.Player2});
                         }
                     }
                     else
@@ -325,25 +325,25 @@ namespace Customer.Kid.Model.Logic
                                     switch (p2Status)
                                     {
                                         case WinType.Lose:
-                                            GameStream.DispatchEvent(GameStreamEvent.BlockKeyboard, new MessPack {MessType = MessTypes.YouClearedTrash, Player = Players.Player2});
+                                            GameStream.DispatchEvent(GameStreamEvent.BlockKeyboard, new MessPack {MessType = MessTypes.Good, Player = Players.Player2});
                                             break;
                                         case WinType.Win:
-                                            GameStream.DispatchEvent(GameStreamEvent.BlockKeyboard, new MessPack {MessType = MessTypes.YouWin, Player = Players.Player2});
+                                            GameStream.DispatchEvent(GameStreamEvent.BlockKeyboard, new MessPack {MessType = MessTypes.YouWon, Player = Players.Player2});
                                             GameStream.DispatchEvent(GameStreamEvent.FruitDropped, Players.Player2);
                                             break;
                                         case WinType.WinTrashOn:
-                                            GameStream.DispatchEvent(GameStreamEvent.BlockKeyboard, new MessPack {MessType = MessTypes.YouClearedTrash, Player = Players.Player2});
+                                            GameStream.DispatchEvent(GameStreamEvent.BlockKeyboard, new MessPack {MessType = MessTypes.Good, Player = Players.Player2});
                                             break;
                                     }
                                 }
                                 else
                                 {
-                                    GameStream.DispatchEvent(GameStreamEvent.BlockKeyboard, new MessPack {MessType = MessTypes.YouHaveAllFood, Player = Players.Player2});
+                                    GameStream.DispatchEvent(GameStreamEvent.BlockKeyboard, new MessPack {MessType = MessTypes.TooLate, Player = Players.Player2});
                                 }
                             }
                             else
                             {
-                                if (!_player1Press) GameStream.DispatchEvent(GameStreamEvent.BlockKeyboard, new MessPack {MessType = MessTypes.YouLose, Player = Players.Player2});
+                                if (!_player1Press) GameStream.DispatchEvent(GameStreamEvent.BlockKeyboard, new MessPack {MessType = MessTypes.YouFailed, Player = Players.Player2});
                             }
                         }
                         else if (_currentCard.DataFood.ElementAt(0).Key == FoodType.Rat)
@@ -361,11 +361,11 @@ namespace Customer.Kid.Model.Logic
                                     Player1Progress.HoldedFood[dropFood] = false;
 
                                 GameStream.DispatchEvent(GameStreamEvent.RatDropFood, new RatPack { Player = Players.Player2, Food = dropFood });
-                                GameStream.DispatchEvent(GameStreamEvent.BlockKeyboard, new MessPack { MessType = MessTypes.YouLose, Player = Players.Player2 });
+                                GameStream.DispatchEvent(GameStreamEvent.BlockKeyboard, new MessPack { MessType = MessTypes.YouFailed, Player = Players.Player2 });
                             }
                             else
                             {
-                                GameStream.DispatchEvent(GameStreamEvent.BlockKeyboard, new MessPack { MessType = MessTypes.YouHaveAllFood, Player = Players.Player2 });
+                                GameStream.DispatchEvent(GameStreamEvent.BlockKeyboard, new MessPack { MessType = MessTypes.TooLate, Player = Players.Player2 });
                             }
                         }
                         else
@@ -376,13 +376,13 @@ namespace Customer.Kid.Model.Logic
 
                             if (Player2Progress.InTrash.Count >= 4)
                             {
-                                GameStream.DispatchEvent(GameStreamEvent.BlockKeyboard, new MessPack {MessType = MessTypes.YouMessedItUp, Player = Players.Player2});
+                                GameStream.DispatchEvent(GameStreamEvent.BlockKeyboard, new MessPack {MessType = MessTypes.ToManyTrash, Player = Players.Player2});
                                 GameStream.DispatchEvent(GameStreamEvent.FruitDropped, Players.Player1);
                             }
                             else
                             {
                                 GameStream.DispatchEvent(GameStreamEvent.BlockKeyboard,
-                                    new MessPack {MessType = _currentCard.GoodFood ? MessTypes.YouMessedIt : MessTypes.YouDoNotHaveIt, Player = Players.Player2});
+                                    new MessPack {MessType = _currentCard.GoodFood ? MessTypes.AlreadyHave : MessTypes.Trash, Player = Players.Player2});
                             }
                         }
                     }
@@ -457,8 +457,8 @@ namespace Customer.Kid.Model.Logic
                 _mysteryBoxPlayer1.Deactivate(ResultType.Equal, null);
                 _mysteryBoxPlayer2.Deactivate(ResultType.Equal, null);
 
-                GameStream.DispatchEvent(GameStreamEvent.BlockKeyboard, new MessPack {MessType = MessTypes.MysteryTie, Player = Players.Player1});
-                GameStream.DispatchEvent(GameStreamEvent.BlockKeyboard, new MessPack {MessType = MessTypes.MysteryTie, Player = Players.Player2});
+                GameStream.DispatchEvent(GameStreamEvent.BlockKeyboard, new MessPack {MessType = MessTypes.DeadHeat, Player = Players.Player1});
+                GameStream.DispatchEvent(GameStreamEvent.BlockKeyboard, new MessPack {MessType = MessTypes.DeadHeat, Player = Players.Player2});
 
                 GameStream.DispatchEvent(GameStreamEvent.ActivateGameTimer, 1.0f);
                 return;
@@ -473,7 +473,7 @@ namespace Customer.Kid.Model.Logic
                 _mysteryBoxPlayer2.Deactivate(ResultType.Lose, null);
 
                 // The loser is blocked with the same message a late presser gets.
-                GameStream.DispatchEvent(GameStreamEvent.BlockKeyboard, new MessPack {MessType = MessTypes.YouHaveAllFood, Player = Players.Player2});
+                GameStream.DispatchEvent(GameStreamEvent.BlockKeyboard, new MessPack {MessType = MessTypes.TooLate, Player = Players.Player2});
 
                 // Stored in a field because the timer callback takes no arguments.
                 _mysteryBoxWinner = Players.Player1;
@@ -490,7 +490,7 @@ namespace Customer.Kid.Model.Logic
                 _mysteryBoxPlayer2.Deactivate(ResultType.Win, _currentCard);
                 _mysteryBoxPlayer1.Deactivate(ResultType.Lose, null);
 
-                GameStream.DispatchEvent(GameStreamEvent.BlockKeyboard, new MessPack {MessType = MessTypes.YouHaveAllFood, Player = Players.Player1});
+                GameStream.DispatchEvent(GameStreamEvent.BlockKeyboard, new MessPack {MessType = MessTypes.TooLate, Player = Players.Player1});
 
                 _mysteryBoxWinner = Players.Player2;
 

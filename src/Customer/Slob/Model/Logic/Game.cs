@@ -18,7 +18,7 @@ namespace Customer.Slob.Model.Logic
         /// <summary>
         /// These flags record whether each player has pressed on the current card. Only the first
         /// press per player per card counts, and whoever presses second on a contested card gets
-        /// the Looser message.
+        /// the TooLate message.
         /// </summary>
         private bool _player1Press;
         private bool _player2Press;
@@ -55,7 +55,7 @@ namespace Customer.Slob.Model.Logic
 
         /// <summary>
         /// Each new card clears both press flags, so both players can press again on it. The card
-        /// event goes out before any ShowFly or ShowDoor message for that card.
+        /// event goes out before any RatAppears or TrashAppears message for that card.
         /// </summary>
         internal void GenerateCard()
         {
@@ -71,13 +71,13 @@ namespace Customer.Slob.Model.Logic
             {
                 GameStream.DispatchEvent(GameStreamEvent.MessToPlayer, new MessPack()
                 {
-                    MessType = MessTypes.ShowFly,
+                    MessType = MessTypes.RatAppears,
                     Player = Players.Player1
                 });
 
                 GameStream.DispatchEvent(GameStreamEvent.MessToPlayer, new MessPack()
                 {
-                    MessType = MessTypes.ShowFly,
+                    MessType = MessTypes.RatAppears,
                     Player = Players.Player2
                 });
             }
@@ -87,13 +87,13 @@ namespace Customer.Slob.Model.Logic
             {
                 GameStream.DispatchEvent(GameStreamEvent.MessToPlayer, new MessPack()
                 {
-                    MessType = MessTypes.ShowDoor,
+                    MessType = MessTypes.TrashAppears,
                     Player = Players.Player1
                 });
 
                 GameStream.DispatchEvent(GameStreamEvent.MessToPlayer, new MessPack()
                 {
-                    MessType = MessTypes.ShowDoor,
+                    MessType = MessTypes.TrashAppears,
                     Player = Players.Player2
                 });
             }
@@ -150,7 +150,7 @@ namespace Customer.Slob.Model.Logic
                                     case WinType.Win:
                                         GameStream.DispatchEvent(GameStreamEvent.MessToPlayer, new MessPack()
                                         {
-                                            MessType = MessTypes.WinPoints,
+                                            MessType = MessTypes.YouWon,
                                             Player = Players.Player1
                                         });
                                         GameStream.DispatchEvent(GameStreamEvent.DelayedCardGenerating, Players.Player1);
@@ -164,7 +164,7 @@ namespace Customer.Slob.Model.Logic
                                     case WinType.Lose:
                                         GameStream.DispatchEvent(GameStreamEvent.MessToPlayer, new MessPack()
                                         {
-                                            MessType = MessTypes.MoreHolding,
+                                            MessType = MessTypes.YouFailed,
                                             Player = Players.Player1
                                         });
                                         break;
@@ -174,7 +174,7 @@ namespace Customer.Slob.Model.Logic
                             {
                                 GameStream.DispatchEvent(GameStreamEvent.MessToPlayer, new MessPack()
                                 {
-                                    MessType = MessTypes.Looser,
+                                    MessType = MessTypes.TooLate,
                                     Player = Players.Player1
                                 });
                             }
@@ -194,13 +194,13 @@ namespace Customer.Slob.Model.Logic
                                 GameStream.DispatchEvent(GameStreamEvent.TrashClear, Players.Player1);
 
                                 // After clearing, the result can only be Win or Lose, since the
-                                // trash is now empty. A Lose shows TrashCleared.
+                                // trash is now empty. A Lose shows Good.
                                 var won2 = CheckWin(GameProgress.Player1Progress);
                                 if (won2 == WinType.Win)
                                 {
                                     GameStream.DispatchEvent(GameStreamEvent.MessToPlayer, new MessPack()
                                     {
-                                        MessType = MessTypes.WinPoints,
+                                        MessType = MessTypes.YouWon,
                                         Player = Players.Player1
                                     });
                                     GameStream.DispatchEvent(GameStreamEvent.DelayedCardGenerating, Players.Player1);
@@ -209,7 +209,7 @@ namespace Customer.Slob.Model.Logic
                                 {
                                     GameStream.DispatchEvent(GameStreamEvent.MessToPlayer, new MessPack()
                                     {
-                                        MessType = MessTypes.TrashCleared,
+                                        MessType = MessTypes.Good,
                                         Player = Players.Player1
                                     });
                                 }
@@ -220,7 +220,7 @@ namespace Customer.Slob.Model.Logic
                             // Если уже открыт - произошел неуспех
                             GameStream.DispatchEvent(GameStreamEvent.MessToPlayer, new MessPack()
                             {
-                                MessType = MessTypes.Looser,
+                                MessType = MessTypes.TooLate,
                                 Player = Players.Player1
                             });
                             return;
@@ -231,7 +231,7 @@ namespace Customer.Slob.Model.Logic
                         {
                             GameStream.DispatchEvent(GameStreamEvent.MessToPlayer, new MessPack()
                             {
-                                MessType = MessTypes.MoreHolding,
+                                MessType = MessTypes.YouFailed,
                                 Player = Players.Player1
                             });
                             return;
@@ -263,7 +263,7 @@ namespace Customer.Slob.Model.Logic
                                 
                                 GameStream.DispatchEvent(GameStreamEvent.MessToPlayer, new MessPack()
                                 {
-                                    MessType = MessTypes.MoreHolding,
+                                    MessType = MessTypes.YouFailed,
                                     Player = Players.Player1
                                 });
                             }
@@ -271,7 +271,7 @@ namespace Customer.Slob.Model.Logic
                             {
                                 GameStream.DispatchEvent(GameStreamEvent.MessToPlayer, new MessPack()
                                 {
-                                    MessType = MessTypes.Looser,
+                                    MessType = MessTypes.TooLate,
                                     Player = Players.Player1
                                 });
                             }
@@ -286,7 +286,7 @@ namespace Customer.Slob.Model.Logic
                                 if (!_player2Press)
                                 {
                                     // The swap only moves an item when the card names one for this
-                                    // player. An Empty entry gives MoreHolding instead.
+                                    // player. An Empty entry gives YouFailed instead.
                                     // Player1TakeFromPlayer2 is used for player 1 only, and player
                                     // 2 reads Player2TakeFromPlayer1.
                                     if (_currentCard.HandPack.Player1TakeFromPlayer2 != FoodType.Empty)
@@ -305,7 +305,7 @@ namespace Customer.Slob.Model.Logic
                                     else
                                         GameStream.DispatchEvent(GameStreamEvent.MessToPlayer, new MessPack()
                                         {
-                                            MessType = MessTypes.MoreHolding,
+                                            MessType = MessTypes.YouFailed,
                                             Player = Players.Player1
                                         });
                                 }
@@ -313,7 +313,7 @@ namespace Customer.Slob.Model.Logic
                                 {
                                     GameStream.DispatchEvent(GameStreamEvent.MessToPlayer, new MessPack()
                                     {
-                                        MessType = MessTypes.Looser,
+                                        MessType = MessTypes.TooLate,
                                         Player = Players.Player1
                                     });
                                 }
@@ -338,7 +338,7 @@ namespace Customer.Slob.Model.Logic
                                 {
                                     GameStream.DispatchEvent(GameStreamEvent.MessToPlayer, new MessPack()
                                     {
-                                        MessType = MessTypes.ToMutch,
+                                        MessType = MessTypes.ToManyTrash,
                                         Player = Players.Player1
                                     });
                                     // Note that the opponent is passed here, not the player who
@@ -349,7 +349,7 @@ namespace Customer.Slob.Model.Logic
                                 {
                                     GameStream.DispatchEvent(GameStreamEvent.MessToPlayer, new MessPack()
                                     {
-                                        MessType = _currentCard.GoodFood ? MessTypes.ToLow : MessTypes.Trash,
+                                        MessType = _currentCard.GoodFood ? MessTypes.AlreadyHave : MessTypes.Trash,
                                         Player = Players.Player1
                                     });
                                 }
@@ -387,7 +387,7 @@ namespace Customer.Slob.Model.Logic
                                     case WinType.Win:
                                         GameStream.DispatchEvent(GameStreamEvent.MessToPlayer, new MessPack()
                                         {
-                                            MessType = MessTypes.WinPoints,
+                                            MessType = MessTypes.YouWon,
                                             Player = Players.Player2
                                         });
                                         GameStream.DispatchEvent(GameStreamEvent.DelayedCardGenerating, Players.Player2);
@@ -398,7 +398,7 @@ namespace Customer.Slob.Model.Logic
                                     case WinType.Lose:
                                         GameStream.DispatchEvent(GameStreamEvent.MessToPlayer, new MessPack()
                                         {
-                                            MessType = MessTypes.MoreHolding,
+                                            MessType = MessTypes.YouFailed,
                                             Player = Players.Player2
                                         });
                                         break;
@@ -408,7 +408,7 @@ namespace Customer.Slob.Model.Logic
                             {
                                 GameStream.DispatchEvent(GameStreamEvent.MessToPlayer, new MessPack()
                                 {
-                                    MessType = MessTypes.Looser,
+                                    MessType = MessTypes.TooLate,
                                     Player = Players.Player2
                                 });
                             }
@@ -432,7 +432,7 @@ namespace Customer.Slob.Model.Logic
                                 {
                                     GameStream.DispatchEvent(GameStreamEvent.MessToPlayer, new MessPack()
                                     {
-                                        MessType = MessTypes.WinPoints,
+                                        MessType = MessTypes.YouWon,
                                         Player = Players.Player2
                                     });
                                     GameStream.DispatchEvent(GameStreamEvent.DelayedCardGenerating, Players.Player2);
@@ -441,7 +441,7 @@ namespace Customer.Slob.Model.Logic
                                 {
                                     GameStream.DispatchEvent(GameStreamEvent.MessToPlayer, new MessPack()
                                     {
-                                        MessType = MessTypes.TrashCleared,
+                                        MessType = MessTypes.Good,
                                         Player = Players.Player2
                                     });
                                 }
@@ -452,7 +452,7 @@ namespace Customer.Slob.Model.Logic
                             // Если уже открыт - произошел неуспех
                             GameStream.DispatchEvent(GameStreamEvent.MessToPlayer, new MessPack()
                             {
-                                MessType = MessTypes.Looser,
+                                MessType = MessTypes.TooLate,
                                 Player = Players.Player2
                             });
                             return;
@@ -463,7 +463,7 @@ namespace Customer.Slob.Model.Logic
                         {
                             GameStream.DispatchEvent(GameStreamEvent.MessToPlayer, new MessPack()
                             {
-                                MessType = MessTypes.MoreHolding,
+                                MessType = MessTypes.YouFailed,
                                 Player = Players.Player2
                             });
                             return;
@@ -493,7 +493,7 @@ namespace Customer.Slob.Model.Logic
 
                                 GameStream.DispatchEvent(GameStreamEvent.MessToPlayer, new MessPack()
                                 {
-                                    MessType = MessTypes.MoreHolding,
+                                    MessType = MessTypes.YouFailed,
                                     Player = Players.Player2
                                 });
                             }
@@ -501,7 +501,7 @@ namespace Customer.Slob.Model.Logic
                             {
                                 GameStream.DispatchEvent(GameStreamEvent.MessToPlayer, new MessPack()
                                 {
-                                    MessType = MessTypes.Looser,
+                                    MessType = MessTypes.TooLate,
                                     Player = Players.Player2
                                 });
                             }
@@ -528,7 +528,7 @@ namespace Customer.Slob.Model.Logic
                                     else
                                         GameStream.DispatchEvent(GameStreamEvent.MessToPlayer, new MessPack()
                                         {
-                                            MessType = MessTypes.MoreHolding,
+                                            MessType = MessTypes.YouFailed,
                                             Player = Players.Player2
                                         });
                                 }
@@ -536,7 +536,7 @@ namespace Customer.Slob.Model.Logic
                                 {
                                     GameStream.DispatchEvent(GameStreamEvent.MessToPlayer, new MessPack()
                                     {
-                                        MessType = MessTypes.Looser,
+                                        MessType = MessTypes.TooLate,
                                         Player = Players.Player2
                                     });
                                 }
@@ -557,7 +557,7 @@ namespace Customer.Slob.Model.Logic
                                 {
                                     GameStream.DispatchEvent(GameStreamEvent.MessToPlayer, new MessPack()
                                     {
-                                        MessType = MessTypes.ToMutch,
+                                        MessType = MessTypes.ToManyTrash,
                                         Player = Players.Player2
                                     });
                                     GameStream.DispatchEvent(GameStreamEvent.DelayedCardGenerating, Players.Player1);
@@ -566,7 +566,7 @@ namespace Customer.Slob.Model.Logic
                                 {
                                     GameStream.DispatchEvent(GameStreamEvent.MessToPlayer, new MessPack()
                                     {
-                                        MessType = _currentCard.GoodFood ? MessTypes.ToLow : MessTypes.Trash,
+                                        MessType = _currentCard.GoodFood ? MessTypes.AlreadyHave : MessTypes.Trash,
                                         Player = Players.Player2
                                     });
                                 }
@@ -612,7 +612,7 @@ namespace Customer.Slob.Model.Logic
                     case WinType.Win:
                         GameStream.DispatchEvent(GameStreamEvent.MessToPlayer, new MessPack()
                         {
-                            MessType = MessTypes.WinPoints,
+                            MessType = MessTypes.YouWon,
                             Player = Players.Player1
                         });
                         GameStream.DispatchEvent(GameStreamEvent.DelayedCardGenerating, Players.Player1);
@@ -635,7 +635,7 @@ namespace Customer.Slob.Model.Logic
                     case WinType.Win:
                         GameStream.DispatchEvent(GameStreamEvent.MessToPlayer, new MessPack()
                         {
-                            MessType = MessTypes.WinPoints,
+                            MessType = MessTypes.YouWon,
                             Player = Players.Player2
                         });
                         GameStream.DispatchEvent(GameStreamEvent.DelayedCardGenerating, Players.Player2);
@@ -689,7 +689,7 @@ namespace Customer.Slob.Model.Logic
 
         /// <summary>
         /// This settles the duel by comparing touch counts. On equal counts, which includes both
-        /// counts being zero, both boxes close with no result, a Draw goes to both players, and the
+        /// counts being zero, both boxes close with no result, a DeadHeat goes to both players, and the
         /// method returns before the TopImageChange value used for a decided duel.
         /// </summary>
         internal void StopMysteryBox()
@@ -702,12 +702,12 @@ namespace Customer.Slob.Model.Logic
                 _mysteryBoxPlayer2.Deactivate(ResultType.Equal, null);
                 GameStream.DispatchEvent(GameStreamEvent.MessToPlayer, new MessPack() // to developer
                 {
-                    MessType = MessTypes.Draw,
+                    MessType = MessTypes.DeadHeat,
                     Player = Players.Player1
                 });
                 GameStream.DispatchEvent(GameStreamEvent.MessToPlayer, new MessPack() // to user
                 {
-                    MessType = MessTypes.Draw,
+                    MessType = MessTypes.DeadHeat,
                     Player = Players.Player2
                 });
 
@@ -722,7 +722,7 @@ namespace Customer.Slob.Model.Logic
                 _mysteryBoxPlayer2.Deactivate(ResultType.Lose, null);
                 GameStream.DispatchEvent(GameStreamEvent.MessToPlayer, new MessPack() // отдаем карточку
                 {
-                    MessType = MessTypes.Looser,
+                    MessType = MessTypes.TooLate,
                     Player = Players.Player2
                 });
                 // The winner has to be stored before the timer starts, because the delayed
@@ -741,7 +741,7 @@ namespace Customer.Slob.Model.Logic
                 _mysteryBoxPlayer1.Deactivate(ResultType.Lose, null);
                 GameStream.DispatchEvent(GameStreamEvent.MessToPlayer, new MessPack()
                 {
-                    MessType = MessTypes.Looser,
+                    MessType = MessTypes.TooLate,
                     Player = Players.Player1
                 });
                 _mysteryBoxWinner = Players.Player2;

@@ -28,11 +28,11 @@ namespace Customer.Slob.Model.View
             // The start message only pops in when the start delay is longer than 2 seconds.
             if (GameProgress.TimeDelayStartAction > 2)
             {
-                _messPackMap[MessTypes.Start].enabled = true;
+                _messPackMap[MessTypes.Intro].enabled = true;
                 // The inspector scale is kept and the sprite grows to it from zero.
-                float scale = _messPackMap[MessTypes.Start].transform.localScale.x;
-                _messPackMap[MessTypes.Start].transform.localScale = Vector3.zero;
-                iTween.ScaleTo(_messPackMap[MessTypes.Start].gameObject, iTween.Hash("scale", scale * Vector3.one, "time", 4, "easetype", iTween.EaseType.easeOutElastic));
+                float scale = _messPackMap[MessTypes.Intro].transform.localScale.x;
+                _messPackMap[MessTypes.Intro].transform.localScale = Vector3.zero;
+                iTween.ScaleTo(_messPackMap[MessTypes.Intro].gameObject, iTween.Hash("scale", scale * Vector3.one, "time", 4, "easetype", iTween.EaseType.easeOutElastic));
             }
         }
 
@@ -48,8 +48,8 @@ namespace Customer.Slob.Model.View
 
         internal void HideSuggestions()
         {
-            _messPackMap[MessTypes.OnRat].enabled = false;
-            _messPackMap[MessTypes.OnTrash].enabled = false;
+            _messPackMap[MessTypes.RatAppears].enabled = false;
+            _messPackMap[MessTypes.TrashAppears].enabled = false;
         }
 
         internal void ShowMess(MessTypes messTypes)
@@ -58,14 +58,14 @@ namespace Customer.Slob.Model.View
             {
                 // Rat and trash only play a sound here; their sprites are never switched on by
                 // this method.
-                case MessTypes.OnRat:
-                case MessTypes.OnTrash:
+                case MessTypes.RatAppears:
+                case MessTypes.TrashAppears:
                     switch (messTypes)
                     {
-                        case MessTypes.OnRat:
+                        case MessTypes.RatAppears:
                             GameProgress.Sounds.PlaySound("RatAppear");
                             break;
-                        case MessTypes.OnTrash:
+                        case MessTypes.TrashAppears:
                             GameProgress.Sounds.PlaySound("TrashAppear");
                             break;
                     }
@@ -74,10 +74,10 @@ namespace Customer.Slob.Model.View
                     // Any other message first clears rat and trash suggestions.
                     HideSuggestions();
                     _messPackMap[messTypes].enabled = true;
-                    if (messTypes == MessTypes.Cheat || messTypes == MessTypes.Served)
+                    if (messTypes == MessTypes.ToManyTrash || messTypes == MessTypes.YouWon)
                     {
 
-                        GameProgress.Sounds.PlaySound(messTypes == MessTypes.Cheat ? "Loser" : "Served");
+                        GameProgress.Sounds.PlaySound(messTypes == MessTypes.ToManyTrash ? "Loser" : "Served");
 
                         float scale = _messPackMap[messTypes].transform.localScale.x;
                         _messPackMap[messTypes].transform.localScale = Vector3.zero;
@@ -86,7 +86,7 @@ namespace Customer.Slob.Model.View
                     }
                     break;
             }
-            if (messTypes == MessTypes.Hand || messTypes == MessTypes.Served)
+            if (messTypes == MessTypes.Good || messTypes == MessTypes.YouWon)
                 _messPackMap[MessTypes.Warning].enabled = false;
         }
 
