@@ -208,7 +208,7 @@ namespace Common
             // Aspect ratio threshold: below 0.6 (tall portrait) size is driven by width, otherwise
             // by a fixed height.
             float cutline = 0.6f;
-            float realScreen = (float)Screen.width / (float)Screen.height;
+            float realScreen = (float)Screen.width / Screen.height;
 
             if (realScreen < cutline)
             {
@@ -311,13 +311,11 @@ namespace Common
                 takeFrom1 = item.Key;
             }
 
-            var packet = new HandPack()
+            return new HandPack()
             {
                 Player1TakeFromPlayer2 = takeFrom2,
                 Player2TakeFromPlayer1 = takeFrom1
             };
-
-            return packet;
         }
     }
 }

@@ -28,7 +28,7 @@ namespace EndScreen
         /// Per-kind horizontal offset within a slot. For example, Kid in slot 0 sits at -180 + 20 =
         /// -160.
         /// </summary>
-        private readonly Dictionary<Model.Customer, float> _xDelay = new Dictionary<Model.Customer, float>()
+        private readonly Dictionary<Model.Customer, float> _xOffset = new Dictionary<Model.Customer, float>()
         {
             {Model.Customer.Clown, 0}, {Model.Customer.Family, 0}, {Model.Customer.Kid, 20},
             {Model.Customer.MovieStar, -40}, {Model.Customer.Robber, 0}, {Model.Customer.Slob, 0},
@@ -61,37 +61,37 @@ namespace EndScreen
             {
                 case Model.Customer.Clown:
                     Clown.gameObject.SetActive(true);
-                    Clown.transform.localPosition = new Vector3(_xCellPos[cellCount] + _xDelay[customerProfName],
+                    Clown.transform.localPosition = new Vector3(_xCellPos[cellCount] + _xOffset[customerProfName],
                         _yCellPos[customerProfName], 0);
                     break;
                 case Model.Customer.Family:
                     Family.gameObject.SetActive(true);
-                    Family.transform.localPosition = new Vector3(_xCellPos[cellCount] + _xDelay[customerProfName],
+                    Family.transform.localPosition = new Vector3(_xCellPos[cellCount] + _xOffset[customerProfName],
                         _yCellPos[customerProfName], 0);
                     break;
                 case Model.Customer.Kid:
                     Kid.gameObject.SetActive(true);
-                    Kid.transform.localPosition = new Vector3(_xCellPos[cellCount] + _xDelay[customerProfName],
+                    Kid.transform.localPosition = new Vector3(_xCellPos[cellCount] + _xOffset[customerProfName],
                         _yCellPos[customerProfName], 0);
                     break;
                 case Model.Customer.MovieStar:
                     MovieStar.gameObject.SetActive(true);
-                    MovieStar.transform.localPosition = new Vector3(_xCellPos[cellCount] + _xDelay[customerProfName],
+                    MovieStar.transform.localPosition = new Vector3(_xCellPos[cellCount] + _xOffset[customerProfName],
                         _yCellPos[customerProfName], 0);
                     break;
                 case Model.Customer.Robber:
                     Robber.gameObject.SetActive(true);
-                    Robber.transform.localPosition = new Vector3(_xCellPos[cellCount] + _xDelay[customerProfName],
+                    Robber.transform.localPosition = new Vector3(_xCellPos[cellCount] + _xOffset[customerProfName],
                         _yCellPos[customerProfName], 0);
                     break;
                 case Model.Customer.Slob:
                     Slob.gameObject.SetActive(true);
-                    Slob.transform.localPosition = new Vector3(_xCellPos[cellCount] + _xDelay[customerProfName],
+                    Slob.transform.localPosition = new Vector3(_xCellPos[cellCount] + _xOffset[customerProfName],
                         _yCellPos[customerProfName], 0);
                     break;
                 case Model.Customer.WarHero:
                     WarHero.gameObject.SetActive(true);
-                    WarHero.transform.localPosition = new Vector3(_xCellPos[cellCount] + _xDelay[customerProfName],
+                    WarHero.transform.localPosition = new Vector3(_xCellPos[cellCount] + _xOffset[customerProfName],
                         _yCellPos[customerProfName], 0);
                     break;
             }

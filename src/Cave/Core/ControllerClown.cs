@@ -69,7 +69,7 @@ namespace Cave.Core
         {
             var data = ((StreamEvent)e).Data;
 
-            switch ((GameStreamEvent)(int)e.Type)
+            switch ((GameStreamEvent)e.Type)
             {
                 case GameStreamEvent.PlayerPulled:
                 { 
@@ -110,7 +110,7 @@ namespace Cave.Core
         {
             var data = ((StreamEvent)e).Data;
 
-            switch ((GameStreamEvent)(int)e.Type)
+            switch ((GameStreamEvent)e.Type)
             {
                 case GameStreamEvent.GameChangeCard:
                     ViewProxy.HideSuggestionMessages();
@@ -158,7 +158,7 @@ namespace Cave.Core
         {
             var data = ((StreamEvent)e).Data;
 
-            switch ((GameStreamEvent)(int)e.Type)
+            switch ((GameStreamEvent)e.Type)
             {
                 case GameStreamEvent.GameNewCard:
                   ViewProxy.HideMessages();

@@ -188,23 +188,23 @@ namespace Common.Model
 
             // Splits the count into tens and units: 27 gives 2 and 7. Two digits show at most 99,
             // so from 99 taps on 99 is shown.
-            var hundred = TouchCount >= 10 ? Mathf.FloorToInt(System.Math.Min(TouchCount, 99) / 10f) : 0;
-            var res = System.Math.Min(TouchCount, 99) - hundred * 10;
-            var go = Instantiate(TapsResource[res]) as GameObject;
+            var tens = TouchCount >= 10 ? Mathf.FloorToInt(System.Math.Min(TouchCount, 99) / 10f) : 0;
+            var units = System.Math.Min(TouchCount, 99) - tens * 10;
+            var go = Instantiate(TapsResource[units]) as GameObject;
             go.transform.parent = TapsContainer;
             go.transform.localEulerAngles = Vector3.zero;
 
-            if (hundred == 0)
+            if (tens == 0)
             {
                 go.transform.localPosition = Vector3.zero;
             }
             else
             {
-                var hgo = Instantiate(TapsResource[hundred]) as GameObject;
-                hgo.transform.parent = TapsContainer;
-                hgo.transform.localEulerAngles = Vector3.zero;
+                var tensGo = Instantiate(TapsResource[tens]) as GameObject;
+                tensGo.transform.parent = TapsContainer;
+                tensGo.transform.localEulerAngles = Vector3.zero;
 
-                hgo.transform.localPosition = new Vector3(-10f, 0f, 0f);
+                tensGo.transform.localPosition = new Vector3(-10f, 0f, 0f);
                 go.transform.localPosition = new Vector3(10f, 0f, 0f);
             }
         }

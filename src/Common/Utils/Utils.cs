@@ -12,6 +12,9 @@ namespace Common.Utils
     /// </summary>
     public static class Utils
     {
+        /// <summary>
+        /// One System.Random for every shuffle, so shuffles made within the same tick differ.
+        /// </summary>
         private static readonly Random Rng = new Random();
 
         /// <summary>
@@ -25,14 +28,12 @@ namespace Common.Utils
             // Builds a permutation of indices by rejection: draws repeat until every index 0..n-1
             // has appeared once, so cost grows quickly with list size.
             var tempArray = new List<int>();
-            var listLenght = list.Count;
-            // One System.Random for every call, so shuffles made within the same tick differ.
-            var rng = Rng;
+            var listLength = list.Count;
             int randNumb;
 
-            while (tempArray.Count < listLenght)
+            while (tempArray.Count < listLength)
             {
-                randNumb = rng.Next(listLenght);
+                randNumb = Rng.Next(listLength);
                 if (!tempArray.Contains(randNumb))
                 {
                     tempArray.Add(randNumb);
@@ -42,7 +43,7 @@ namespace Common.Utils
             // Returns a new list; the input list is left unchanged. An empty input yields an empty
             // list.
             var newList = new List<T>();
-            for (var i = 0; i < listLenght; i++)
+            for (var i = 0; i < listLength; i++)
             {
                 newList.Add(list[tempArray[i]]);
             }

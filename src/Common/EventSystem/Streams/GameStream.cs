@@ -41,8 +41,7 @@ namespace Common.EventSystem.Streams
         /// </summary>
         public static void DispatchEvent(GameStreamEvent eventType, object data = null)
         {
-            var streamEvent = new StreamEvent(eventType, data);
-            Dispatcher.DispatchEvent(streamEvent);
+            Dispatcher.DispatchEvent(new StreamEvent(eventType, data));
         }
 
         public static bool HasEventListener(GameStreamEvent eventType)

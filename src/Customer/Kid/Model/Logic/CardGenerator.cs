@@ -17,7 +17,7 @@ namespace Customer.Kid.Model.Logic
     {
         const string TrashUrl = "Trash";
         const string RatUrl = "Rat";
-        const string MysteryBox = "MysteryBox";
+        const string MysteryBoxUrl = "MysteryBox";
 
         const int ProcentGoodFood = 30;
 
@@ -99,7 +99,7 @@ namespace Customer.Kid.Model.Logic
                 _procentBox = 0;
                 return new GeneratedCard
                            {
-                               DataFood = new Dictionary<FoodType, string>(1) { { FoodType.MysteryBox, MysteryBox } }
+                               DataFood = new Dictionary<FoodType, string>(1) { { FoodType.MysteryBox, MysteryBoxUrl } }
                            };
             }
 

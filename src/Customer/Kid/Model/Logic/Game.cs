@@ -100,7 +100,7 @@ namespace Customer.Kid.Model.Logic
 
             FoodType newHeldedFood = FoodType.Empty;
 
-            var wrongFood = false;
+            var neededFood = false;
 
             switch (pType)
             {
@@ -113,15 +113,15 @@ namespace Customer.Kid.Model.Logic
                     // True only when the card is good food and the player is still missing one of
                     // the three foods. Once all three are held, the card falls through to the
                     // other branches.
-                    wrongFood = _currentCard.GoodFood;
+                    neededFood = _currentCard.GoodFood;
 
                     if (Player1Progress.HoldedFood[FoodType.Food1] && Player1Progress.HoldedFood[FoodType.Food2] &&
                         Player1Progress.HoldedFood[FoodType.Food3])
                     {
-                        wrongFood = false;
+                        neededFood = false;
                     }
 
-                    if (wrongFood)
+                    if (neededFood)
                     {
                         // If the other player pressed first, this press has no effect on progress.
                         if (!_player2Press)
@@ -269,14 +269,14 @@ namespace Customer.Kid.Model.Logic
                     if (_player2Press) return;
                     _player2Press = true;
 
-                    wrongFood = _currentCard.GoodFood;
+                    neededFood = _currentCard.GoodFood;
 
                     if (Player2Progress.HoldedFood[FoodType.Food1] && Player2Progress.HoldedFood[FoodType.Food2] && Player2Progress.HoldedFood[FoodType.Food3])
                     {
-                        wrongFood = false;
+                        neededFood = false;
                     }
 
-                    if (wrongFood)
+                    if (neededFood)
                     {
                         if (!_player1Press)
                         {

@@ -16,7 +16,7 @@ namespace Customer.Slob.Model.Logic
         const string TrashUrl = "Trash";
         const string RatUrl = "Rat";
         const string HandUrl = "Hand";
-        const string MysteryBox = "MysteryBox";
+        const string MysteryBoxUrl = "MysteryBox";
 
         /// <summary>
         /// Fixed share of rolls, out of 100, that give good food.
@@ -75,7 +75,7 @@ namespace Customer.Slob.Model.Logic
         static int _procentTrash,
             _procentRat,
             _procentHand,
-            _procentTrap = 8,
+            _procentTrap = ProcentTrap,
             _procentBox;
 
         /// <summary>
@@ -258,7 +258,7 @@ namespace Customer.Slob.Model.Logic
 
                 return new GeneratedCard()
                            {
-                               DataFood = new Dictionary<FoodType, string>(1) { { FoodType.MysteryBox, MysteryBox } }
+                               DataFood = new Dictionary<FoodType, string>(1) { { FoodType.MysteryBox, MysteryBoxUrl } }
                            };
             }
 

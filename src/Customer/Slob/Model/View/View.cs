@@ -140,7 +140,7 @@ namespace Customer.Slob.Model.View {
                 iTween.EaseType.easeOutSine));
             // Cast copies the trash children into a list before SlowDie detaches them, so the loop
             // does not skip children while the hierarchy changes.
-            var trashes = container.Cast<Transform>().Select(child => child).ToList();
+            var trashes = container.Cast<Transform>().ToList();
             trashes.Add(trash);
             SlowDie(trashes, toImgCardDie);
             Sounds.PlaySound("UnTrash");
@@ -257,17 +257,17 @@ namespace Customer.Slob.Model.View {
                     }
                     break;
             }
-            var factor = 0.5f;
+            var toImgCardDie = 0.5f;
             if (myCheck == null) {
-                SlowDie(plCard, factor);
+                SlowDie(plCard, toImgCardDie);
                 return;
             }
-            SlowDie(plCard.FindChild("BG"), factor);
+            SlowDie(plCard.FindChild("BG"), toImgCardDie);
             if (ratPack.Food != FoodType.Empty) {
-                iTween.MoveTo(plCard.gameObject, iTween.Hash("position", myCheck.localPosition, "time", factor, "islocal", true));
+                iTween.MoveTo(plCard.gameObject, iTween.Hash("position", myCheck.localPosition, "time", toImgCardDie, "islocal", true));
             }
             iTween.ScaleTo(plCard.gameObject,
-                iTween.Hash("scale", new Vector3(0.5f, 0.5f, 0.5f), "time", factor, "oncomplete", (Action<object>)(x => {
+                iTween.Hash("scale", new Vector3(0.5f, 0.5f, 0.5f), "time", toImgCardDie, "oncomplete", (Action<object>)(x => {
                     Sounds.PlaySound("Rat");
                     // The shake starts only after the card has scaled down and the rat sound has
                     // played, and the card is destroyed at the end of the shake.
