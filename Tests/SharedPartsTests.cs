@@ -50,14 +50,14 @@ public class SharedPartsTests
     {
         var received = new List<object>();
         EventCallback listener = e => received.Add(((StreamEvent)e).Data);
-        GameStream.AddEventListener(GameStreamEvent.TOUCH_SHOUT, listener);
+        GameStream.AddEventListener(GameStreamEvent.MESSAGE, listener);
 
-        GameStream.DispatchEvent(GameStreamEvent.PlayerPulled, Players.Player2);
-        GameStream.RemoveEventListener(GameStreamEvent.OnTouch, listener);
-        GameStream.DispatchEvent(GameStreamEvent.SHOUT, Players.Player1);
+        GameStream.DispatchEvent(GameStreamEvent.MessToPlayer, Players.Player2);
+        GameStream.RemoveEventListener(GameStreamEvent.ViewMessage, listener);
+        GameStream.DispatchEvent(GameStreamEvent.MESSAGE, Players.Player1);
 
         Assert.Equal(new object[] { Players.Player2 }, received);
-        Assert.False(GameStream.HasEventListener(GameStreamEvent.TOUCH_PLAYER));
+        Assert.False(GameStream.HasEventListener(GameStreamEvent.ViewMessage));
     }
 
     [Fact]

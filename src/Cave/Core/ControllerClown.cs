@@ -61,8 +61,8 @@ namespace Cave.Core
 
         private void InitTouchManager()
         {
-            GameStream.AddEventListener(GameStreamEvent.PlayerPulled, ETouchManager);
-            GameStream.AddEventListener(GameStreamEvent.PlayerReleased, ETouchManager);
+            GameStream.AddEventListener(GameStreamEvent.OnTouch, ETouchManager);
+            GameStream.AddEventListener(GameStreamEvent.OnTouchMainMenu, ETouchManager);
         }
 
         private void ETouchManager(Event e)
@@ -71,7 +71,7 @@ namespace Cave.Core
 
             switch ((GameStreamEvent)e.Type)
             {
-                case GameStreamEvent.PlayerPulled:
+                case GameStreamEvent.OnTouch:
                 { 
 					if (!_flagInputOff)
 					{
@@ -88,7 +88,7 @@ namespace Cave.Core
                                    
                     break;
                 }
-                case GameStreamEvent.PlayerReleased:
+                case GameStreamEvent.OnTouchMainMenu:
                         // Every release sends "LeverOff" to the PlayMakerFSM on the Main object,
                         // whichever player released.
                         _main.GetComponent<PlayMakerFSM>().Fsm.Event("LeverOff");
@@ -99,11 +99,11 @@ namespace Cave.Core
         private void InitViewManager(ViewPack viewPack)
         {
             ViewProxy.Init(viewPack);
-            GameStream.AddEventListener(GameStreamEvent.GameChangeCard, EViewMananger);
-            GameStream.AddEventListener(GameStreamEvent.ChangeCardInputOff, EViewMananger);
-            GameStream.AddEventListener(GameStreamEvent.ChangeCardDone, EViewMananger);
-            GameStream.AddEventListener(GameStreamEvent.CheckHandDone, EViewMananger);
-			GameStream.AddEventListener(GameStreamEvent.InitialMysteryBoxView, EViewMananger);
+            GameStream.AddEventListener(GameStreamEvent.GenerateNextCard, EViewMananger);
+            GameStream.AddEventListener(GameStreamEvent.BlockInput, EViewMananger);
+            GameStream.AddEventListener(GameStreamEvent.CardsReady, EViewMananger);
+            GameStream.AddEventListener(GameStreamEvent.OnHandDone, EViewMananger);
+			GameStream.AddEventListener(GameStreamEvent.GetMysteryBox, EViewMananger);
         }
 
         private void EViewMananger(Event e)
@@ -112,27 +112,27 @@ namespace Cave.Core
 
             switch ((GameStreamEvent)e.Type)
             {
-                case GameStreamEvent.GameChangeCard:
+                case GameStreamEvent.GenerateNextCard:
                     ViewProxy.HideSuggestionMessages();
                     // Data is the delay in seconds before the next card is dealt.
                     _main.StartCoroutine(Utils.SetTimer((float)data, GameProxy.GameNextCard));
                     break;
-                case GameStreamEvent.ChangeCardInputOff:
+                case GameStreamEvent.BlockInput:
                     _flagInputOff = (bool)data;
                     break;
-                case GameStreamEvent.ChangeCardDone:
+                case GameStreamEvent.CardsReady:
                     // Input is turned back on straight away, before the delayed CardsDown runs.
                     _flagInputOff = false;
 
                     _main.StartCoroutine(Utils.SetTimer((float)data, ViewProxy.CardsDown));
                     break;
-                case GameStreamEvent.CheckHandDone:
+                case GameStreamEvent.OnHandDone:
                     GameProxy.OnHandDone((Players)data);
                     break;
-                case GameStreamEvent.InitialMysteryBoxView:
+                case GameStreamEvent.GetMysteryBox:
                    GameProxy.SetMysteriesBox((MysteryBoxPack)data);
                    // The mystery box is stopped after a fixed 8 seconds unless the
-                   // RetrieveMysteryBox case has already stopped all coroutines on Main.
+                   // OnMysteryBox case has already stopped all coroutines on Main.
                    _main.StartCoroutine(Utils.SetTimer(8, GameProxy.StopMysteryBox));
                    break;
             }
@@ -141,17 +141,17 @@ namespace Cave.Core
         private void InitGameManager()
         {
             GameProxy.Init(_main);
-            GameStream.AddEventListener(GameStreamEvent.GameNewCard, EGameManager);
-            GameStream.AddEventListener(GameStreamEvent.GameSuggestionMessage, EGameManager);
-            GameStream.AddEventListener(GameStreamEvent.GameSuggestionMessageWarning, EGameManager);
-            GameStream.AddEventListener(GameStreamEvent.GameFoodChecks, EGameManager);
-            GameStream.AddEventListener(GameStreamEvent.GameFoodTrash, EGameManager);
-            GameStream.AddEventListener(GameStreamEvent.GameTrashExtract, EGameManager);
-            GameStream.AddEventListener(GameStreamEvent.GameRat, EGameManager);
-            GameStream.AddEventListener(GameStreamEvent.GameWin, EGameManager);
-            GameStream.AddEventListener(GameStreamEvent.FoodHand, EGameManager);
-			GameStream.AddEventListener(GameStreamEvent.RetrieveMysteryBox, EGameManager);
-            GameStream.AddEventListener(GameStreamEvent.DoneMysteryBox, EGameManager);
+            GameStream.AddEventListener(GameStreamEvent.CreateCard, EGameManager);
+            GameStream.AddEventListener(GameStreamEvent.ViewMessage, EGameManager);
+            GameStream.AddEventListener(GameStreamEvent.ViewWarning, EGameManager);
+            GameStream.AddEventListener(GameStreamEvent.SetCheckImages, EGameManager);
+            GameStream.AddEventListener(GameStreamEvent.ToTrash, EGameManager);
+            GameStream.AddEventListener(GameStreamEvent.FromTrash, EGameManager);
+            GameStream.AddEventListener(GameStreamEvent.Rat, EGameManager);
+            GameStream.AddEventListener(GameStreamEvent.GameOver, EGameManager);
+            GameStream.AddEventListener(GameStreamEvent.OnHand, EGameManager);
+			GameStream.AddEventListener(GameStreamEvent.OnMysteryBox, EGameManager);
+            GameStream.AddEventListener(GameStreamEvent.OnMysteryBoxDone, EGameManager);
         }
 
         private void EGameManager(Event e)
@@ -160,34 +160,34 @@ namespace Cave.Core
 
             switch ((GameStreamEvent)e.Type)
             {
-                case GameStreamEvent.GameNewCard:
+                case GameStreamEvent.CreateCard:
                   ViewProxy.HideMessages();
                   ViewProxy.BuildCard((GeneratedCard)data);
                   break;
-                case GameStreamEvent.GameSuggestionMessage:
+                case GameStreamEvent.ViewMessage:
                   ViewProxy.ShowMessage((MessPack)data);
                   break;
-                case GameStreamEvent.GameSuggestionMessageWarning:
+                case GameStreamEvent.ViewWarning:
                   ViewProxy.ShowMessageWarning((Players)data);
                   break;
-                case GameStreamEvent.GameFoodChecks:
+                case GameStreamEvent.SetCheckImages:
                         GameProgress.Sounds.PlaySound("Success");
                         ViewProxy.ShowFoodChecks((ChecksPack)data);
                   break;
-                case GameStreamEvent.GameFoodTrash:
+                case GameStreamEvent.ToTrash:
                         GameProgress.Sounds.PlaySound("Wrong");
                         ViewProxy.ToTrash((TrashPack)data);
                   break;
-                case GameStreamEvent.GameTrashExtract:
+                case GameStreamEvent.FromTrash:
                   ViewProxy.ExtractByTrash((Players)data);
                   break;
-                case GameStreamEvent.GameRat:
+                case GameStreamEvent.Rat:
                   ViewProxy.OnRat((RatPack)data);
                   break;
-                case GameStreamEvent.FoodHand:
+                case GameStreamEvent.OnHand:
                   ViewProxy.OnHand((HandPackGameSend)data);
                   break;
-				case GameStreamEvent.RetrieveMysteryBox:
+				case GameStreamEvent.OnMysteryBox:
 					// This also cancels any pending next-card, CardsDown or mystery-box timer
 					// started on Main.
 					_main.StopAllCoroutines();
@@ -195,13 +195,13 @@ namespace Cave.Core
 						_flagInputOff = true;
 						ViewProxy.RetrieveMysteryBox();
 				  break;
-                // Input stays off here; it comes back only when a ChangeCardDone event arrives.
-                case GameStreamEvent.DoneMysteryBox:
+                // Input stays off here; it comes back only when a CardsReady event arrives.
+                case GameStreamEvent.OnMysteryBoxDone:
                     _flagMysteryBox = false;
                     _flagInputOff = true;
                     _main.StartCoroutine(Utils.SetTimer((float)data, ViewProxy.CardsDown));
                     break;
-                // Only GameWin reaches this branch among the registered events. Its data is the
+                // Only GameOver reaches this branch among the registered events. Its data is the
                 // winning player, and any value other than Player1 counts as a Player2 win.
                 default:
                   // Stops pending timers so no card or view callback runs after the level is
@@ -242,24 +242,24 @@ namespace Cave.Core
         /// </summary>
         public void Dispose()
         {
-            GameStream.RemoveEventListener(GameStreamEvent.PlayerPulled, ETouchManager);
-            GameStream.RemoveEventListener(GameStreamEvent.PlayerReleased, ETouchManager);
-            GameStream.RemoveEventListener(GameStreamEvent.GameChangeCard, EViewMananger);
-            GameStream.RemoveEventListener(GameStreamEvent.ChangeCardInputOff, EViewMananger);
-            GameStream.RemoveEventListener(GameStreamEvent.ChangeCardDone, EViewMananger);
-            GameStream.RemoveEventListener(GameStreamEvent.GameNewCard, EGameManager);
-            GameStream.RemoveEventListener(GameStreamEvent.GameSuggestionMessage, EGameManager);
-            GameStream.RemoveEventListener(GameStreamEvent.GameSuggestionMessageWarning, EGameManager);
-            GameStream.RemoveEventListener(GameStreamEvent.GameFoodChecks, EGameManager);
-            GameStream.RemoveEventListener(GameStreamEvent.GameFoodTrash, EGameManager);
-            GameStream.RemoveEventListener(GameStreamEvent.GameTrashExtract, EGameManager);
-            GameStream.RemoveEventListener(GameStreamEvent.GameRat, EGameManager);
-            GameStream.RemoveEventListener(GameStreamEvent.GameWin, EGameManager);
-            GameStream.RemoveEventListener(GameStreamEvent.FoodHand, EGameManager);
-            GameStream.RemoveEventListener(GameStreamEvent.CheckHandDone, EViewMananger);
-			GameStream.RemoveEventListener(GameStreamEvent.RetrieveMysteryBox, EGameManager);
-			GameStream.RemoveEventListener(GameStreamEvent.InitialMysteryBoxView, EViewMananger);
-            GameStream.RemoveEventListener(GameStreamEvent.DoneMysteryBox, EGameManager);
+            GameStream.RemoveEventListener(GameStreamEvent.OnTouch, ETouchManager);
+            GameStream.RemoveEventListener(GameStreamEvent.OnTouchMainMenu, ETouchManager);
+            GameStream.RemoveEventListener(GameStreamEvent.GenerateNextCard, EViewMananger);
+            GameStream.RemoveEventListener(GameStreamEvent.BlockInput, EViewMananger);
+            GameStream.RemoveEventListener(GameStreamEvent.CardsReady, EViewMananger);
+            GameStream.RemoveEventListener(GameStreamEvent.CreateCard, EGameManager);
+            GameStream.RemoveEventListener(GameStreamEvent.ViewMessage, EGameManager);
+            GameStream.RemoveEventListener(GameStreamEvent.ViewWarning, EGameManager);
+            GameStream.RemoveEventListener(GameStreamEvent.SetCheckImages, EGameManager);
+            GameStream.RemoveEventListener(GameStreamEvent.ToTrash, EGameManager);
+            GameStream.RemoveEventListener(GameStreamEvent.FromTrash, EGameManager);
+            GameStream.RemoveEventListener(GameStreamEvent.Rat, EGameManager);
+            GameStream.RemoveEventListener(GameStreamEvent.GameOver, EGameManager);
+            GameStream.RemoveEventListener(GameStreamEvent.OnHand, EGameManager);
+            GameStream.RemoveEventListener(GameStreamEvent.OnHandDone, EViewMananger);
+			GameStream.RemoveEventListener(GameStreamEvent.OnMysteryBox, EGameManager);
+			GameStream.RemoveEventListener(GameStreamEvent.GetMysteryBox, EViewMananger);
+            GameStream.RemoveEventListener(GameStreamEvent.OnMysteryBoxDone, EGameManager);
         }
     }
 }

@@ -70,8 +70,8 @@ namespace Cave.Core
 		
 		private void InitTouchManager ()
 		{
-			GameStream.AddEventListener(GameStreamEvent.TOUCH_PLAYER, ETouchManager); // handles touches from players
-			GameStream.AddEventListener(GameStreamEvent.LEVER_PLAYER, ETouchManager); // handles touches from lever
+			GameStream.AddEventListener(GameStreamEvent.OnTouch, ETouchManager); // handles touches from players
+			GameStream.AddEventListener(GameStreamEvent.OnTouchMainMenu, ETouchManager); // handles touches from lever
 		}
 		
 		/// <summary>
@@ -83,7 +83,7 @@ namespace Cave.Core
 			var data = (e as StreamEvent).Data;
 			switch ((GameStreamEvent)e.Type)
 			{
-				case GameStreamEvent.TOUCH_PLAYER:
+				case GameStreamEvent.OnTouch:
 					// The two checks below are independent: a touch can shout, press a mystery
 					// box, both, or neither, depending on the two flags.
 					if(!_flagInputOff){
@@ -97,7 +97,7 @@ namespace Cave.Core
 
 					break;
 				
-				case GameStreamEvent.LEVER_PLAYER:
+				case GameStreamEvent.OnTouchMainMenu:
 					// The lever is not passed to the game logic; it only sends "LeverOff" to the
 					// PlayMaker FSM on the Main object.
 					_main.GetComponent<PlayMakerFSM>().Fsm.Event("LeverOff");
@@ -108,10 +108,10 @@ namespace Cave.Core
 		private void InitViewManager (ViewPack viewPack)
 		{
 			ViewProxy.Init(viewPack);
-			GameStream.AddEventListener(GameStreamEvent.TIMEOUT_RESULT_FOOD, EViewMananger);
-			GameStream.AddEventListener(GameStreamEvent.CHANGE_INPUT, EViewMananger);
-			GameStream.AddEventListener(GameStreamEvent.RESET_GAME, EViewMananger);
-			GameStream.AddEventListener(GameStreamEvent.HAND_DONE, EViewMananger);
+			GameStream.AddEventListener(GameStreamEvent.GenerateNextCard, EViewMananger);
+			GameStream.AddEventListener(GameStreamEvent.BlockInput, EViewMananger);
+			GameStream.AddEventListener(GameStreamEvent.CardsReady, EViewMananger);
+			GameStream.AddEventListener(GameStreamEvent.OnHandDone, EViewMananger);
 			GameStream.AddEventListener(GameStreamEvent.MYSTERY_BOX, EViewMananger);
 		}
 		
@@ -120,19 +120,19 @@ namespace Cave.Core
 			var data = (e as StreamEvent).Data;
 			switch ((GameStreamEvent)e.Type)
 			{
-				case GameStreamEvent.TIMEOUT_RESULT_FOOD:
+				case GameStreamEvent.GenerateNextCard:
 					ViewProxy.HideSuggestionMessages();
 					// The payload is the delay in seconds before the next card is dealt.
 					_main.StartCoroutine( Utils.SetTimer( (float)data, GameProxy.GameNextCard ) );
 					break;
 				
-				case GameStreamEvent.CHANGE_INPUT:
+				case GameStreamEvent.BlockInput:
 					// The payload sets the input flag directly: true blocks shouts, false allows
 					// them.
 					_flagInputOff = (bool)data;
 					break;
 				
-				case GameStreamEvent.RESET_GAME:
+				case GameStreamEvent.CardsReady:
 					// Input is re-enabled as soon as the reset arrives, before the delayed
 					// CardsDown runs.
 					_flagInputOff = false;
@@ -151,17 +151,17 @@ namespace Cave.Core
 		private void InitGameManager ()
 		{
 			GameProxy.Init(_main); // creates the new boards instances
-			GameStream.AddEventListener(GameStreamEvent.CREATED_CARD, EGameManager);
+			GameStream.AddEventListener(GameStreamEvent.CreateCard, EGameManager);
 			GameStream.AddEventListener(GameStreamEvent.MESSAGE, EGameManager);
 			GameStream.AddEventListener(GameStreamEvent.MESSAGE_WARNING, EGameManager);
 			GameStream.AddEventListener(GameStreamEvent.FOOD_CHECK, EGameManager);
 			GameStream.AddEventListener(GameStreamEvent.TRASH, EGameManager);
-			GameStream.AddEventListener(GameStreamEvent.EXTRACT, EGameManager);
+			GameStream.AddEventListener(GameStreamEvent.FromTrash, EGameManager);
 			GameStream.AddEventListener(GameStreamEvent.RAT, EGameManager);
-			GameStream.AddEventListener(GameStreamEvent.END_GAME, EGameManager);
+			GameStream.AddEventListener(GameStreamEvent.GameOver, EGameManager);
 			GameStream.AddEventListener(GameStreamEvent.HAND, EGameManager);
-			GameStream.AddEventListener(GameStreamEvent.MYSTERY_BOX_PLAYER_LIST, EGameManager);
-			GameStream.AddEventListener(GameStreamEvent.MYSTERY_BOX_DONE, EGameManager);
+			GameStream.AddEventListener(GameStreamEvent.OnMysteryBox, EGameManager);
+			GameStream.AddEventListener(GameStreamEvent.OnMysteryBoxDone, EGameManager);
 		}
 		
 		private void EGameManager (BaseEvent e)
@@ -170,7 +170,7 @@ namespace Cave.Core
 			
 			switch ((GameStreamEvent)e.Type)
 			{
-				case GameStreamEvent.CREATED_CARD:
+				case GameStreamEvent.CreateCard:
 					ViewProxy.HideMessages();
 					ViewProxy.BuildCard( (GeneratedCard) data );
 					break;
@@ -193,7 +193,7 @@ namespace Cave.Core
 					ViewProxy.ToTrash( (TrashPack) data );
 					break;
 					
-				case GameStreamEvent.EXTRACT:
+				case GameStreamEvent.FromTrash:
 					ViewProxy.ExtractByTrash( (Players) data );
 					break;
 				
@@ -201,7 +201,7 @@ namespace Cave.Core
 					ViewProxy.OnRat( (RatPack) data );
 					break;
 					
-				case GameStreamEvent.END_GAME:
+				case GameStreamEvent.GameOver:
 					// stop all coroutines
 					_main.StopAllCoroutines();
 					
@@ -234,7 +234,7 @@ namespace Cave.Core
 					ViewProxy.OnHand((HandPackGameSend) data);
 					break;
 				
-				case GameStreamEvent.MYSTERY_BOX_PLAYER_LIST:
+				case GameStreamEvent.OnMysteryBox:
 					// turn off the inputs, since the game must stop
 					// when a mystery box will be shown
 					_main.StopAllCoroutines();
@@ -246,10 +246,10 @@ namespace Cave.Core
 					ViewProxy.RetrieveMysteryBox();
 					break;
 				
-				case GameStreamEvent.MYSTERY_BOX_DONE:
+				case GameStreamEvent.OnMysteryBoxDone:
 					_flagMysteryBox = false;
-					// Input stays off after the box; it comes back only through CHANGE_INPUT or
-					// RESET_GAME.
+					// Input stays off after the box; it comes back only through BlockInput or
+					// CardsReady.
 					_flagInputOff = true;
 					_main.StartCoroutine( Utils.SetTimer( GameProgress.TimeDelayPlayerMysteryBoxSuccess, ViewProxy.CardsDown ) );
 					break;
@@ -266,26 +266,26 @@ namespace Cave.Core
 		// boilerplate
 		public void Dispose ()
 		{
-			GameStream.RemoveEventListener(GameStreamEvent.TOUCH_PLAYER, ETouchManager);
-			GameStream.RemoveEventListener(GameStreamEvent.LEVER_PLAYER, ETouchManager);
+			GameStream.RemoveEventListener(GameStreamEvent.OnTouch, ETouchManager);
+			GameStream.RemoveEventListener(GameStreamEvent.OnTouchMainMenu, ETouchManager);
 			
-			GameStream.RemoveEventListener(GameStreamEvent.TIMEOUT_RESULT_FOOD, EViewMananger);
-			GameStream.RemoveEventListener(GameStreamEvent.CHANGE_INPUT, EViewMananger);
-			GameStream.RemoveEventListener(GameStreamEvent.RESET_GAME, EViewMananger);
+			GameStream.RemoveEventListener(GameStreamEvent.GenerateNextCard, EViewMananger);
+			GameStream.RemoveEventListener(GameStreamEvent.BlockInput, EViewMananger);
+			GameStream.RemoveEventListener(GameStreamEvent.CardsReady, EViewMananger);
 			
-			GameStream.RemoveEventListener(GameStreamEvent.CREATED_CARD, EGameManager);
+			GameStream.RemoveEventListener(GameStreamEvent.CreateCard, EGameManager);
 			GameStream.RemoveEventListener(GameStreamEvent.MESSAGE, EGameManager);
 			GameStream.RemoveEventListener(GameStreamEvent.MESSAGE_WARNING, EGameManager);
 			GameStream.RemoveEventListener(GameStreamEvent.FOOD_CHECK, EGameManager);
 			GameStream.RemoveEventListener(GameStreamEvent.TRASH, EGameManager);
-			GameStream.RemoveEventListener(GameStreamEvent.EXTRACT, EGameManager);
+			GameStream.RemoveEventListener(GameStreamEvent.FromTrash, EGameManager);
 			GameStream.RemoveEventListener(GameStreamEvent.RAT, EGameManager);
-			GameStream.RemoveEventListener(GameStreamEvent.END_GAME, EGameManager);
+			GameStream.RemoveEventListener(GameStreamEvent.GameOver, EGameManager);
 			GameStream.RemoveEventListener(GameStreamEvent.HAND, EGameManager);
-			GameStream.RemoveEventListener(GameStreamEvent.HAND_DONE, EViewMananger);
-			GameStream.RemoveEventListener(GameStreamEvent.MYSTERY_BOX_PLAYER_LIST, EGameManager);
+			GameStream.RemoveEventListener(GameStreamEvent.OnHandDone, EViewMananger);
+			GameStream.RemoveEventListener(GameStreamEvent.OnMysteryBox, EGameManager);
 			GameStream.RemoveEventListener(GameStreamEvent.MYSTERY_BOX, EViewMananger);
-			GameStream.RemoveEventListener(GameStreamEvent.MYSTERY_BOX_DONE, EGameManager);
+			GameStream.RemoveEventListener(GameStreamEvent.OnMysteryBoxDone, EGameManager);
 		}
 	}
 }

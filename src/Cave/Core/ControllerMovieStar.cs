@@ -65,8 +65,8 @@ namespace Cave.Core
 		void InitTouchManager ()
 		{
 			
-			GameStream.AddEventListener (GameStreamEvent.TOUCH_SHOUT, ETouchManager);
-			GameStream.AddEventListener (GameStreamEvent.TOUCH_PULL, ETouchManager);			
+			GameStream.AddEventListener (GameStreamEvent.OnTouch, ETouchManager);
+			GameStream.AddEventListener (GameStreamEvent.OnTouchMainMenu, ETouchManager);			
 			
 		}
 		
@@ -80,7 +80,7 @@ namespace Cave.Core
 			
 			switch ((GameStreamEvent)e.Type)
 			{
-				case GameStreamEvent.TOUCH_SHOUT:
+				case GameStreamEvent.OnTouch:
 				
 					// Shout is ignored while input is off, but the mystery box check below still
 					// runs, so a press during a box reaches OnMysteryBoxPress.
@@ -96,7 +96,7 @@ namespace Cave.Core
 					break;
 				
 				
-				case GameStreamEvent.TOUCH_PULL:
+				case GameStreamEvent.OnTouchMainMenu:
 					
 					// The lever pull is handed to the PlayMaker FSM on the Main object; that
 					// object must carry a PlayMakerFSM component.
@@ -117,11 +117,11 @@ namespace Cave.Core
 
 			ViewProxy.Init (viewPack);
 			
-			GameStream.AddEventListener (GameStreamEvent.MESSAGE_SHOW, EViewMananger);
-			GameStream.AddEventListener (GameStreamEvent.MESSAGE_HIDE, EViewMananger);
-			GameStream.AddEventListener (GameStreamEvent.CARDS_DOWN, EViewMananger);
-			GameStream.AddEventListener (GameStreamEvent.HAND_READY, EViewMananger);
-			GameStream.AddEventListener (GameStreamEvent.MYSTERY_READY, EViewMananger);
+			GameStream.AddEventListener (GameStreamEvent.BlockInput, EViewMananger);
+			GameStream.AddEventListener (GameStreamEvent.GenerateNextCard, EViewMananger);
+			GameStream.AddEventListener (GameStreamEvent.CardsReady, EViewMananger);
+			GameStream.AddEventListener (GameStreamEvent.OnHandDone, EViewMananger);
+			GameStream.AddEventListener (GameStreamEvent.GetMysteryBox, EViewMananger);
 			
 	
 		}
@@ -135,7 +135,7 @@ namespace Cave.Core
 			switch ((GameStreamEvent)e.Type)
 			{
 				
-				case GameStreamEvent.MESSAGE_HIDE:
+				case GameStreamEvent.GenerateNextCard:
 					ViewProxy.HideSuggestionMessages ();
 					
 			
@@ -146,7 +146,7 @@ namespace Cave.Core
 				
 					break;
 				
-				case GameStreamEvent.MESSAGE_SHOW:
+				case GameStreamEvent.BlockInput:
 					
 					// Data is a bool here: true blocks shouts while the message shows, false
 					// allows them.
@@ -155,7 +155,7 @@ namespace Cave.Core
 					break;
 				
 				
-				case GameStreamEvent.CARDS_DOWN:
+				case GameStreamEvent.CardsReady:
 					
 					// Input is reopened at once, and the cards only go down after the delay
 					// carried in data.
@@ -167,13 +167,13 @@ namespace Cave.Core
 				
 				
 				
-				case GameStreamEvent.HAND_READY:
+				case GameStreamEvent.OnHandDone:
 					
 					GameProxy.OnHandDone((Players)data);
 					
 					break;
 					
-				case GameStreamEvent.MYSTERY_READY:
+				case GameStreamEvent.GetMysteryBox:
 				
 					GameProxy.SetMysteriesBox((MysteryBoxPack)data);
 							
@@ -196,17 +196,17 @@ namespace Cave.Core
 			
 			GameProxy.Init (_main);
 			
-			GameStream.AddEventListener (GameStreamEvent.CARD_READY, EGameManager);
-			GameStream.AddEventListener (GameStreamEvent.MESSAGE_BUILD, EGameManager);
+			GameStream.AddEventListener (GameStreamEvent.CreateCard, EGameManager);
+			GameStream.AddEventListener (GameStreamEvent.ViewMessage, EGameManager);
 			GameStream.AddEventListener (GameStreamEvent.MESSAGE_WARNING, EGameManager);
 			GameStream.AddEventListener (GameStreamEvent.CHECK_SUCCESS, EGameManager);
-			GameStream.AddEventListener (GameStreamEvent.CHECK_WRONG, EGameManager);
-			GameStream.AddEventListener (GameStreamEvent.GUY_BUSY, EGameManager);
+			GameStream.AddEventListener (GameStreamEvent.ToTrash, EGameManager);
+			GameStream.AddEventListener (GameStreamEvent.FromTrash, EGameManager);
 			GameStream.AddEventListener (GameStreamEvent.RAT, EGameManager);
-			GameStream.AddEventListener (GameStreamEvent.RAT_DONE, EGameManager);
+			GameStream.AddEventListener (GameStreamEvent.GameOver, EGameManager);
 			GameStream.AddEventListener (GameStreamEvent.HAND, EGameManager);
-			GameStream.AddEventListener (GameStreamEvent.MYSTERY_BUSY, EGameManager);
-			GameStream.AddEventListener (GameStreamEvent.MYSTERY_WON, EGameManager);
+			GameStream.AddEventListener (GameStreamEvent.OnMysteryBox, EGameManager);
+			GameStream.AddEventListener (GameStreamEvent.OnMysteryBoxDone, EGameManager);
 		}
 		
 		void EGameManager (BaseEvent e)
@@ -219,14 +219,14 @@ namespace Cave.Core
 			switch ((GameStreamEvent)e.Type)
 			{
 				
-				case GameStreamEvent.CARD_READY:
+				case GameStreamEvent.CreateCard:
 					
 					ViewProxy.HideMessages();
 				 	ViewProxy.BuildCard((GeneratedCard)data);
 				
 					break;
 				
-				case GameStreamEvent.MESSAGE_BUILD:
+				case GameStreamEvent.ViewMessage:
 					
 					ViewProxy.ShowMessage((MessPack)data);
 					break;
@@ -242,14 +242,14 @@ namespace Cave.Core
 					ViewProxy.ShowFoodChecks((ChecksPack)data);
 			 		break;
 				
-				case GameStreamEvent.CHECK_WRONG:
+				case GameStreamEvent.ToTrash:
 				
 					GameProgress.Sounds.PlaySound("Wrong");
 					
 					ViewProxy.ToTrash((TrashPack)data);
 			 		break;
 				
-				case GameStreamEvent.GUY_BUSY:
+				case GameStreamEvent.FromTrash:
 					
 					ViewProxy.ExtractByTrash((Players)data);
 			 		break;
@@ -262,7 +262,7 @@ namespace Cave.Core
 				
 				
 				
-				case GameStreamEvent.RAT_DONE:
+				case GameStreamEvent.GameOver:
 				
 					// This stops every coroutine on Main, including pending card and cards-down
 					// timers, so nothing fires after the win.
@@ -300,7 +300,7 @@ namespace Cave.Core
 			 		break;
 				
 				
-				case GameStreamEvent.MYSTERY_BUSY:
+				case GameStreamEvent.OnMysteryBox:
 					
 					// Pending card timers are stopped while the box is out; they are not restarted
 					// here, so play resumes only through the next timer started by the view or
@@ -312,10 +312,10 @@ namespace Cave.Core
 			 		break;
 					
 					
-				case GameStreamEvent.MYSTERY_WON:
+				case GameStreamEvent.OnMysteryBoxDone:
 					
 					_flagMysteryBox = false;
-					// Input stays off after the box is won; it is reopened when a later CARDS_DOWN
+					// Input stays off after the box is won; it is reopened when a later CardsReady
 					// event arrives.
 					_flagInputOff = true;
 					
@@ -342,24 +342,24 @@ namespace Cave.Core
 		/// </summary>
 		public void Dispose ()
 		{
-			GameStream.RemoveEventListener (GameStreamEvent.TOUCH_SHOUT, ETouchManager);
-			GameStream.RemoveEventListener (GameStreamEvent.TOUCH_PULL, ETouchManager);			
-			GameStream.RemoveEventListener (GameStreamEvent.MESSAGE_SHOW, EViewMananger);
-			GameStream.RemoveEventListener (GameStreamEvent.MESSAGE_HIDE, EViewMananger);
-			GameStream.RemoveEventListener (GameStreamEvent.CARDS_DOWN, EViewMananger);
-			GameStream.RemoveEventListener (GameStreamEvent.CARD_READY, EGameManager);
-			GameStream.RemoveEventListener (GameStreamEvent.MESSAGE_BUILD, EGameManager);
+			GameStream.RemoveEventListener (GameStreamEvent.OnTouch, ETouchManager);
+			GameStream.RemoveEventListener (GameStreamEvent.OnTouchMainMenu, ETouchManager);			
+			GameStream.RemoveEventListener (GameStreamEvent.BlockInput, EViewMananger);
+			GameStream.RemoveEventListener (GameStreamEvent.GenerateNextCard, EViewMananger);
+			GameStream.RemoveEventListener (GameStreamEvent.CardsReady, EViewMananger);
+			GameStream.RemoveEventListener (GameStreamEvent.CreateCard, EGameManager);
+			GameStream.RemoveEventListener (GameStreamEvent.ViewMessage, EGameManager);
 			GameStream.RemoveEventListener (GameStreamEvent.MESSAGE_WARNING, EGameManager);
 			GameStream.RemoveEventListener (GameStreamEvent.CHECK_SUCCESS, EGameManager);
-			GameStream.RemoveEventListener (GameStreamEvent.CHECK_WRONG, EGameManager);
-			GameStream.RemoveEventListener (GameStreamEvent.GUY_BUSY, EGameManager);
+			GameStream.RemoveEventListener (GameStreamEvent.ToTrash, EGameManager);
+			GameStream.RemoveEventListener (GameStreamEvent.FromTrash, EGameManager);
 			GameStream.RemoveEventListener (GameStreamEvent.RAT, EGameManager);
-			GameStream.RemoveEventListener (GameStreamEvent.RAT_DONE, EGameManager);
+			GameStream.RemoveEventListener (GameStreamEvent.GameOver, EGameManager);
 			GameStream.RemoveEventListener (GameStreamEvent.HAND, EGameManager);
-			GameStream.RemoveEventListener (GameStreamEvent.HAND_READY, EViewMananger);
-			GameStream.RemoveEventListener (GameStreamEvent.MYSTERY_BUSY, EGameManager);
-			GameStream.RemoveEventListener (GameStreamEvent.MYSTERY_READY, EViewMananger);
-			GameStream.RemoveEventListener (GameStreamEvent.MYSTERY_WON, EGameManager);
+			GameStream.RemoveEventListener (GameStreamEvent.OnHandDone, EViewMananger);
+			GameStream.RemoveEventListener (GameStreamEvent.OnMysteryBox, EGameManager);
+			GameStream.RemoveEventListener (GameStreamEvent.GetMysteryBox, EViewMananger);
+			GameStream.RemoveEventListener (GameStreamEvent.OnMysteryBoxDone, EGameManager);
 
 		}
 

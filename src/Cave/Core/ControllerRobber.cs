@@ -19,8 +19,8 @@ namespace Cave.Core
 	{
 		#region Property
 		/// <summary>
-		/// While true, shouts are ignored for normal play. BLOCK_INPUT sets it to the sent value,
-		/// CARD_DOWN clears it, and the win and mystery-box events set it.
+		/// While true, shouts are ignored for normal play. BlockInput sets it to the sent value,
+		/// CardsReady clears it, and the win and mystery-box events set it.
 		/// </summary>
 		private Boolean _flagInputOff = false;
 		/// <summary>
@@ -57,7 +57,7 @@ namespace Cave.Core
 			Common.GameProgress.Player2Progress.HoldedFood.Add (FoodType.Food3, false);
 
 			// The listeners must be registered before the first card timer starts, or the first
-			// GAME_NEXT_CARD could arrive with no handler.
+			// CreateCard could arrive with no handler.
 			InitTouchManager ();
 			InitViewManager (viewPack);
 			InitGameManager ();
@@ -70,8 +70,8 @@ namespace Cave.Core
 		#region Touch Manager
 		private void InitTouchManager()
 		{
-			GameStream.AddEventListener((GameStreamEvent)GameStreamEvent.SHOUT, ETouchManager);
-			GameStream.AddEventListener((GameStreamEvent)GameStreamEvent.LEVER_OFF, ETouchManager);
+			GameStream.AddEventListener((GameStreamEvent)GameStreamEvent.OnTouch, ETouchManager);
+			GameStream.AddEventListener((GameStreamEvent)GameStreamEvent.OnTouchMainMenu, ETouchManager);
 		}
 
 		/// <summary>
@@ -83,7 +83,7 @@ namespace Cave.Core
 			var data = ((StreamEvent)e).Data;
 			switch ((GameStreamEvent)e.Type)
 			{
-			case GameStreamEvent.SHOUT:
+			case GameStreamEvent.OnTouch:
 				if (!_flagInputOff) {
 					
 					GameProxy.OnShout ((Players)data);
@@ -94,7 +94,7 @@ namespace Cave.Core
 					GameProxy.OnMysteryBoxPress ((Players)data);
 				}
 				break;
-			case GameStreamEvent.LEVER_OFF:
+			case GameStreamEvent.OnTouchMainMenu:
 				// Expects a PlayMakerFSM on the Main object. Without one, GetComponent returns
 				// null and this line throws.
 				_main.GetComponent<PlayMakerFSM> ().Fsm.Event ("LeverOff");
@@ -108,10 +108,10 @@ namespace Cave.Core
 		{
 			ViewProxy.Init(viewPack);
 
-			GameStream.AddEventListener((GameStreamEvent)GameStreamEvent.DELAY_OUT_CARD, EViewMananger);
-			GameStream.AddEventListener((GameStreamEvent)GameStreamEvent.BLOCK_INPUT, EViewMananger);
-			GameStream.AddEventListener((GameStreamEvent)GameStreamEvent.CARD_DOWN, EViewMananger);
-			GameStream.AddEventListener((GameStreamEvent)GameStreamEvent.CARD_OFF, EViewMananger);
+			GameStream.AddEventListener((GameStreamEvent)GameStreamEvent.GenerateNextCard, EViewMananger);
+			GameStream.AddEventListener((GameStreamEvent)GameStreamEvent.BlockInput, EViewMananger);
+			GameStream.AddEventListener((GameStreamEvent)GameStreamEvent.CardsReady, EViewMananger);
+			GameStream.AddEventListener((GameStreamEvent)GameStreamEvent.OnHandDone, EViewMananger);
 			GameStream.AddEventListener((GameStreamEvent)GameStreamEvent.MYSTERY_BOX, EViewMananger);
 		}
 
@@ -124,22 +124,22 @@ namespace Cave.Core
 			var data = ((StreamEvent)e).Data;
 			switch ((GameStreamEvent)e.Type)
 			{
-			case GameStreamEvent.DELAY_OUT_CARD:
+			case GameStreamEvent.GenerateNextCard:
 				ViewProxy.HideSuggestionMessages();
 				// Schedules the next card after the delay sent with the event. StopAllCoroutines
 				// in the win and mystery-box handlers cancels this timer if it is still pending.
 				_main.StartCoroutine(Utils.SetTimer ((float)data, GameProxy.GameNextCard));
 				break;
-			case GameStreamEvent.BLOCK_INPUT:
+			case GameStreamEvent.BlockInput:
 				_flagInputOff = (Boolean)data;
 				break;
-			case GameStreamEvent.CARD_DOWN:
+			case GameStreamEvent.CardsReady:
 				// Input opens again as soon as cards are scheduled to go down, before the delay
 				// runs out.
 				_flagInputOff = false;
 				_main.StartCoroutine(Utils.SetTimer ((float)data, ViewProxy.CardsDown));
 				break;
-			case GameStreamEvent.CARD_OFF:
+			case GameStreamEvent.OnHandDone:
 				GameProxy.OnHandDone((Players)data);
 				break;
 			case GameStreamEvent.MYSTERY_BOX:
@@ -156,17 +156,17 @@ namespace Cave.Core
 		{
 			GameProxy.Init(_main);
 
-			GameStream.AddEventListener((GameStreamEvent)GameStreamEvent.GAME_NEXT_CARD, EGameManager);
+			GameStream.AddEventListener((GameStreamEvent)GameStreamEvent.CreateCard, EGameManager);
 			GameStream.AddEventListener((GameStreamEvent)GameStreamEvent.MESSAGE, EGameManager);
-			GameStream.AddEventListener((GameStreamEvent)GameStreamEvent.MESSAGE_SUCCESS_IN_TRASH, EGameManager);
+			GameStream.AddEventListener((GameStreamEvent)GameStreamEvent.ViewWarning, EGameManager);
 			GameStream.AddEventListener((GameStreamEvent)GameStreamEvent.FOOD_CHECK, EGameManager);
 			GameStream.AddEventListener((GameStreamEvent)GameStreamEvent.TO_TRASH, EGameManager);
-			GameStream.AddEventListener((GameStreamEvent)GameStreamEvent.EXTRACT_BY_TRASH, EGameManager);
+			GameStream.AddEventListener((GameStreamEvent)GameStreamEvent.FromTrash, EGameManager);
 			GameStream.AddEventListener((GameStreamEvent)GameStreamEvent.RAT, EGameManager);
-			GameStream.AddEventListener((GameStreamEvent)GameStreamEvent.LAST_WON, EGameManager);
+			GameStream.AddEventListener((GameStreamEvent)GameStreamEvent.GameOver, EGameManager);
 			GameStream.AddEventListener((GameStreamEvent)GameStreamEvent.HAND, EGameManager);
-			GameStream.AddEventListener((GameStreamEvent)GameStreamEvent.START_MYSTERY_BOX, EGameManager);
-			GameStream.AddEventListener((GameStreamEvent)GameStreamEvent.DELAY_OUT_MYSTERY_BOX, EGameManager);
+			GameStream.AddEventListener((GameStreamEvent)GameStreamEvent.OnMysteryBox, EGameManager);
+			GameStream.AddEventListener((GameStreamEvent)GameStreamEvent.OnMysteryBoxDone, EGameManager);
 		}
 
 		/// <summary>
@@ -178,14 +178,14 @@ namespace Cave.Core
 			var data = ((StreamEvent)e).Data;
 			switch ((GameStreamEvent)e.Type)
 			{
-			case GameStreamEvent.GAME_NEXT_CARD:
+			case GameStreamEvent.CreateCard:
 				ViewProxy.HideMessages();
 				ViewProxy.BuildCard((GeneratedCard)data);
 				break;
 			case GameStreamEvent.MESSAGE:
 				ViewProxy.ShowMessage((MessPack)data);
 				break;
-			case GameStreamEvent.MESSAGE_SUCCESS_IN_TRASH:
+			case GameStreamEvent.ViewWarning:
 				ViewProxy.ShowMessageWarning((Players)data);
 				break;
 			case GameStreamEvent.FOOD_CHECK:
@@ -196,13 +196,13 @@ namespace Cave.Core
 				GameProgress.Sounds.PlaySound ("Wrong");
 				ViewProxy.ToTrash((TrashPack)data);
 				break;
-			case GameStreamEvent.EXTRACT_BY_TRASH:
+			case GameStreamEvent.FromTrash:
 				ViewProxy.ExtractByTrash((Players)data);
 				break;
 			case GameStreamEvent.RAT:
 				ViewProxy.OnRat((RatPack)data);
 				break;
-			case GameStreamEvent.LAST_WON:
+			case GameStreamEvent.GameOver:
 				// Cancels pending card and mystery-box timers so none fire after the level ends.
 				// Input is then closed for good.
 				_main.StopAllCoroutines();
@@ -228,7 +228,7 @@ namespace Cave.Core
 			case GameStreamEvent.HAND:
 				ViewProxy.OnHand((HandPackGameSend)data);
 				break;
-			case GameStreamEvent.START_MYSTERY_BOX:
+			case GameStreamEvent.OnMysteryBox:
 				// Stops the card timers so no new card is dealt during the box round. Normal
 				// shouts are blocked and only box presses count.
 				_main.StopAllCoroutines();
@@ -236,9 +236,9 @@ namespace Cave.Core
 				_flagInputOff = true;
 				ViewProxy.RetrieveMysteryBox();
 				break;
-			case GameStreamEvent.DELAY_OUT_MYSTERY_BOX:
+			case GameStreamEvent.OnMysteryBoxDone:
 				_flagMysteryBox = false;
-				// Input stays blocked after the box round until CARD_DOWN clears it.
+				// Input stays blocked after the box round until CardsReady clears it.
 				_flagInputOff = true;
 				_main.StartCoroutine(Utils.SetTimer ((float)data, ViewProxy.CardsDown));
 				break;
@@ -258,26 +258,26 @@ namespace Cave.Core
 		/// </summary>
 		public void Dispose()
 		{
-			GameStream.RemoveEventListener((GameStreamEvent)GameStreamEvent.SHOUT, ETouchManager);
-			GameStream.RemoveEventListener((GameStreamEvent)GameStreamEvent.LEVER_OFF, ETouchManager);
+			GameStream.RemoveEventListener((GameStreamEvent)GameStreamEvent.OnTouch, ETouchManager);
+			GameStream.RemoveEventListener((GameStreamEvent)GameStreamEvent.OnTouchMainMenu, ETouchManager);
 
-			GameStream.RemoveEventListener((GameStreamEvent)GameStreamEvent.DELAY_OUT_CARD, EViewMananger);
-			GameStream.RemoveEventListener((GameStreamEvent)GameStreamEvent.BLOCK_INPUT, EViewMananger);
-			GameStream.RemoveEventListener((GameStreamEvent)GameStreamEvent.CARD_DOWN, EViewMananger);
+			GameStream.RemoveEventListener((GameStreamEvent)GameStreamEvent.GenerateNextCard, EViewMananger);
+			GameStream.RemoveEventListener((GameStreamEvent)GameStreamEvent.BlockInput, EViewMananger);
+			GameStream.RemoveEventListener((GameStreamEvent)GameStreamEvent.CardsReady, EViewMananger);
 
-			GameStream.RemoveEventListener((GameStreamEvent)GameStreamEvent.GAME_NEXT_CARD, EGameManager);
+			GameStream.RemoveEventListener((GameStreamEvent)GameStreamEvent.CreateCard, EGameManager);
 			GameStream.RemoveEventListener((GameStreamEvent)GameStreamEvent.MESSAGE, EGameManager);
-			GameStream.RemoveEventListener((GameStreamEvent)GameStreamEvent.MESSAGE_SUCCESS_IN_TRASH, EGameManager);
+			GameStream.RemoveEventListener((GameStreamEvent)GameStreamEvent.ViewWarning, EGameManager);
 			GameStream.RemoveEventListener((GameStreamEvent)GameStreamEvent.FOOD_CHECK, EGameManager);
 			GameStream.RemoveEventListener((GameStreamEvent)GameStreamEvent.TO_TRASH, EGameManager);
-			GameStream.RemoveEventListener((GameStreamEvent)GameStreamEvent.EXTRACT_BY_TRASH, EGameManager);
+			GameStream.RemoveEventListener((GameStreamEvent)GameStreamEvent.FromTrash, EGameManager);
 			GameStream.RemoveEventListener((GameStreamEvent)GameStreamEvent.RAT, EGameManager);
-			GameStream.RemoveEventListener((GameStreamEvent)GameStreamEvent.LAST_WON, EGameManager);
+			GameStream.RemoveEventListener((GameStreamEvent)GameStreamEvent.GameOver, EGameManager);
 			GameStream.RemoveEventListener((GameStreamEvent)GameStreamEvent.HAND, EGameManager);
-			GameStream.RemoveEventListener((GameStreamEvent)GameStreamEvent.CARD_OFF, EViewMananger);
-			GameStream.RemoveEventListener((GameStreamEvent)GameStreamEvent.START_MYSTERY_BOX, EGameManager);
+			GameStream.RemoveEventListener((GameStreamEvent)GameStreamEvent.OnHandDone, EViewMananger);
+			GameStream.RemoveEventListener((GameStreamEvent)GameStreamEvent.OnMysteryBox, EGameManager);
 			GameStream.RemoveEventListener((GameStreamEvent)GameStreamEvent.MYSTERY_BOX, EViewMananger);
-			GameStream.RemoveEventListener((GameStreamEvent)GameStreamEvent.DELAY_OUT_MYSTERY_BOX, EGameManager);
+			GameStream.RemoveEventListener((GameStreamEvent)GameStreamEvent.OnMysteryBoxDone, EGameManager);
 		}
 		#endregion
 	}

@@ -64,7 +64,7 @@ namespace Customer.Kid.Model.Logic
             _player1Press = false;
             _player2Press = false;
 
-            GameStream.DispatchEvent(GameStreamEvent.NewCardGenerated, _currentCard);
+            GameStream.DispatchEvent(GameStreamEvent.CreateCard, _currentCard);
 
 
             // The first DataFood entry decides the card kind everywhere in this class, so DataFood
@@ -73,14 +73,14 @@ namespace Customer.Kid.Model.Logic
             {
                 // Rat and trash cards send both players a message as soon as they appear, before
                 // anyone presses.
-                GameStream.DispatchEvent(GameStreamEvent.BlockKeyboard, new MessPack {MessType = MessTypes.RatAppears, Player = Players.Player1});
-                GameStream.DispatchEvent(GameStreamEvent.BlockKeyboard, new MessPack {MessType = MessTypes.RatAppears, Player = Players.Player2});
+                GameStream.DispatchEvent(GameStreamEvent.ViewMessage, new MessPack {MessType = MessTypes.RatAppears, Player = Players.Player1});
+                GameStream.DispatchEvent(GameStreamEvent.ViewMessage, new MessPack {MessType = MessTypes.RatAppears, Player = Players.Player2});
             }
 
             if (_currentCard.TrashCard)
             {
-                GameStream.DispatchEvent(GameStreamEvent.BlockKeyboard, new MessPack {MessType = MessTypes.TrashAppears, Player = Players.Player1});
-                GameStream.DispatchEvent(GameStreamEvent.BlockKeyboard, new MessPack {MessType = MessTypes.TrashAppears, Player = Players.Player2});
+                GameStream.DispatchEvent(GameStreamEvent.ViewMessage, new MessPack {MessType = MessTypes.TrashAppears, Player = Players.Player1});
+                GameStream.DispatchEvent(GameStreamEvent.ViewMessage, new MessPack {MessType = MessTypes.TrashAppears, Player = Players.Player2});
             }
         }
 
@@ -94,7 +94,7 @@ namespace Customer.Kid.Model.Logic
             // having pressed. Either player's press starts the duel.
             if (_currentCard.DataFood.ElementAt(0).Key == FoodType.MysteryBox)
             {
-                GameStream.DispatchEvent(GameStreamEvent.MysteryBoxAppeared, null);
+                GameStream.DispatchEvent(GameStreamEvent.OnMysteryBox, null);
                 return;
             }
 
@@ -137,29 +137,29 @@ namespace Customer.Kid.Model.Logic
                             // so newHeldedFood is never Empty at this point.
                             Player1Progress.HoldedFood[newHeldedFood] = true;
 
-                            GameStream.DispatchEvent(GameStreamEvent.CheckProgress, new ChecksPack {Food = newHeldedFood, Player = Players.Player1});
+                            GameStream.DispatchEvent(GameStreamEvent.SetCheckImages, new ChecksPack {Food = newHeldedFood, Player = Players.Player1});
 
                             var p1Status = CheckWin(Player1Progress);
                             switch (p1Status)
                             {
                                 case WinType.Lose:
-                                    GameStream.DispatchEvent(GameStreamEvent.BlockKeyboard, new MessPack {MessType = MessTypes.YouFailed, Player = Players.Player1});
+                                    GameStream.DispatchEvent(GameStreamEvent.ViewMessage, new MessPack {MessType = MessTypes.YouFailed, Player = Players.Player1});
                                     break;
                                 case WinType.Win:
-                                    GameStream.DispatchEvent(GameStreamEvent.BlockKeyboard, new MessPack {MessType = MessTypes.YouWon, Player = Players.Player1});
-                                    GameStream.DispatchEvent(GameStreamEvent.FruitDropped, Players.Player1);
+                                    GameStream.DispatchEvent(GameStreamEvent.ViewMessage, new MessPack {MessType = MessTypes.YouWon, Player = Players.Player1});
+                                    GameStream.DispatchEvent(GameStreamEvent.GameOver, Players.Player1);
                                     break;
                                 case WinType.WinTrashOn:
                                     // All three foods are held but the trash is not empty. This is
                                     // not yet a win, and the player must still clear the trash
                                     // with a trash card.
-                                    GameStream.DispatchEvent(GameStreamEvent.PlayerTrashWin, Players.Player1);
+                                    GameStream.DispatchEvent(GameStreamEvent.ViewWarning, Players.Player1);
                                     break;
                             }
                         }
                         else
                         {
-                            GameStream.DispatchEvent(GameStreamEvent.BlockKeyboard, new MessPack {MessType = MessTypes.TooLate, Player = Players.Player1});
+                            GameStream.DispatchEvent(GameStreamEvent.ViewMessage, new MessPack {MessType = MessTypes.TooLate, Player = Players.Player1});
                         }
                     }
                     else
@@ -174,7 +174,7 @@ namespace Customer.Kid.Model.Logic
                                 {
                                     Player1Progress.InTrash.Clear();
 
-                                    GameStream.DispatchEvent(GameStreamEvent.ClearPlayerTrash, Players.Player1);
+                                    GameStream.DispatchEvent(GameStreamEvent.FromTrash, Players.Player1);
 
                                     // Clearing the trash can finish a win if all three foods were
                                     // already held.
@@ -184,28 +184,28 @@ namespace Customer.Kid.Model.Logic
                                         case WinType.Lose:
                                             // Lose here only means food is still missing, so the
                                             // player just hears that the trash was cleared.
-                                            GameStream.DispatchEvent(GameStreamEvent.BlockKeyboard, new MessPack {MessType = MessTypes.Good, Player = Players.Player1});
+                                            GameStream.DispatchEvent(GameStreamEvent.ViewMessage, new MessPack {MessType = MessTypes.Good, Player = Players.Player1});
                                             break;
                                         case WinType.Win:
-                                            GameStream.DispatchEvent(GameStreamEvent.BlockKeyboard, new MessPack {MessType = MessTypes.YouWon, Player = Players.Player1});
-                                            GameStream.DispatchEvent(GameStreamEvent.FruitDropped, Players.Player1);
+                                            GameStream.DispatchEvent(GameStreamEvent.ViewMessage, new MessPack {MessType = MessTypes.YouWon, Player = Players.Player1});
+                                            GameStream.DispatchEvent(GameStreamEvent.GameOver, Players.Player1);
                                             break;
                                         // Not reachable right after Clear, since CheckWin only
                                         // returns WinTrashOn with trash present.
                                         case WinType.WinTrashOn:
-                                            GameStream.DispatchEvent(GameStreamEvent.BlockKeyboard, new MessPack {MessType = MessTypes.Good, Player = Players.Player1});
+                                            GameStream.DispatchEvent(GameStreamEvent.ViewMessage, new MessPack {MessType = MessTypes.Good, Player = Players.Player1});
                                             break;
                                     }
                                 }
                                 else
                                 {
-                                    GameStream.DispatchEvent(GameStreamEvent.BlockKeyboard, new MessPack {MessType = MessTypes.TooLate, Player = Players.Player1});
+                                    GameStream.DispatchEvent(GameStreamEvent.ViewMessage, new MessPack {MessType = MessTypes.TooLate, Player = Players.Player1});
                                 }
                             }
                             else
                             {
                                 // An empty-trash press that comes second gets no message at all.
-                                if (!_player2Press) GameStream.DispatchEvent(GameStreamEvent.BlockKeyboard, new MessPack {MessType = MessTypes.YouFailed, Player = Players.Player1});
+                                if (!_player2Press) GameStream.DispatchEvent(GameStreamEvent.ViewMessage, new MessPack {MessType = MessTypes.YouFailed, Player = Players.Player1});
                             }
                         }
                         else if (_currentCard.DataFood.ElementAt(0).Key == FoodType.Rat)
@@ -226,14 +226,14 @@ namespace Customer.Kid.Model.Logic
 
                                 // Dispatched even when dropFood is Empty, so listeners must handle
                                 // a rat that takes nothing.
-                                GameStream.DispatchEvent(GameStreamEvent.RatDropFood, new RatPack {Player = Players.Player1, Food = dropFood});
+                                GameStream.DispatchEvent(GameStreamEvent.Rat, new RatPack {Player = Players.Player1, Food = dropFood});
                                 // The rat attack also ends this player's turn on the card with the
                                 // YouFailed message.
-                                GameStream.DispatchEvent(GameStreamEvent.BlockKeyboard, new MessPack {MessType = MessTypes.YouFailed, Player = Players.Player1});
+                                GameStream.DispatchEvent(GameStreamEvent.ViewMessage, new MessPack {MessType = MessTypes.YouFailed, Player = Players.Player1});
                             }
                             else
                             {
-                                GameStream.DispatchEvent(GameStreamEvent.BlockKeyboard, new MessPack {MessType = MessTypes.TooLate, Player = Players.Player1});
+                                GameStream.DispatchEvent(GameStreamEvent.ViewMessage, new MessPack {MessType = MessTypes.TooLate, Player = Players.Player1});
                             }
                         }
 
@@ -243,20 +243,20 @@ namespace Customer.Kid.Model.Logic
                             // three are held, and bad food.
                             Player1Progress.InTrash.Add(_currentCard.DataFood.ElementAt(0).Value);
 
-                            GameStream.DispatchEvent(GameStreamEvent.AddedToPlayerTrash, new TrashPack {Player = Players.Player1, UpdatedCount = Player1Progress.InTrash.Count});
+                            GameStream.DispatchEvent(GameStreamEvent.ToTrash, new TrashPack {Player = Players.Player1, UpdatedCount = Player1Progress.InTrash.Count});
 
-                            // A fourth trash item ends the game. FruitDropped goes to the other
+                            // A fourth trash item ends the game. GameOver goes to the other
                             // player, who is treated as the winner.
                             if (Player1Progress.InTrash.Count >= 4)
                             {
-                                GameStream.DispatchEvent(GameStreamEvent.BlockKeyboard, new MessPack {MessType = MessTypes.ToManyTrash, Player = Players.Player1});
-                                GameStream.DispatchEvent(GameStreamEvent.FruitDropped, Players.Player2);
+                                GameStream.DispatchEvent(GameStreamEvent.ViewMessage, new MessPack {MessType = MessTypes.ToManyTrash, Player = Players.Player1});
+                                GameStream.DispatchEvent(GameStreamEvent.GameOver, Players.Player2);
                             }
                             else
                             {
                                 // Good food that was not needed reads as AlreadyHave, and anything
                                 // else reads as Trash.
-                                GameStream.DispatchEvent(GameStreamEvent.BlockKeyboard,
+                                GameStream.DispatchEvent(GameStreamEvent.ViewMessage,
                                     new MessPack {MessType = _currentCard.GoodFood ? MessTypes.AlreadyHave : MessTypes.Trash, Player = Players.Player1});
                             }
                         }
@@ -286,27 +286,27 @@ namespace Customer.Kid.Model.Logic
 
                             Player2Progress.HoldedFood[newHeldedFood] = true;
 
-                            GameStream.DispatchEvent(GameStreamEvent.CheckProgress, new ChecksPack {Food = newHeldedFood, Player = Players.Player2});
+                            GameStream.DispatchEvent(GameStreamEvent.SetCheckImages, new ChecksPack {Food = newHeldedFood, Player = Players.Player2});
 
                             var p2Status = CheckWin(Player2Progress);
                             switch (p2Status)
                             {
                                 case WinType.Lose:
-                                    GameStream.DispatchEvent(GameStreamEvent.BlockKeyboard, new MessPack {MessType = MessTypes.YouFailed, Player = Players.Player2});
+                                    GameStream.DispatchEvent(GameStreamEvent.ViewMessage, new MessPack {MessType = MessTypes.YouFailed, Player = Players.Player2});
                                     break;
                                 case WinType.Win:
-                                    GameStream.DispatchEvent(GameStreamEvent.BlockKeyboard, new MessPack {MessType = MessTypes.YouWon, Player = Players.Player2});
-                                    GameStream.DispatchEvent(GameStreamEvent.FruitDropped, Players.Player2);
+                                    GameStream.DispatchEvent(GameStreamEvent.ViewMessage, new MessPack {MessType = MessTypes.YouWon, Player = Players.Player2});
+                                    GameStream.DispatchEvent(GameStreamEvent.GameOver, Players.Player2);
 
                                     break;
                                 case WinType.WinTrashOn:
-                                    GameStream.DispatchEvent(GameStreamEvent.PlayerTrashWin, Players.Player2);
+                                    GameStream.DispatchEvent(GameStreamEvent.ViewWarning, Players.Player2);
                                     break;
                             }
                         }
                         else
                         {
-                            GameStream.DispatchEvent(GameStreamEvent.BlockKeyboard, new MessPack {MessType = MessTypes.TooLate, Player = Players.Player2});
+                            GameStream.DispatchEvent(GameStreamEvent.ViewMessage, new MessPack {MessType = MessTypes.TooLate, Player = Players.Player2});
                         }
                     }
                     else
@@ -319,31 +319,31 @@ namespace Customer.Kid.Model.Logic
                                 {
                                     Player2Progress.InTrash.Clear();
 
-                                    GameStream.DispatchEvent(GameStreamEvent.ClearPlayerTrash, Players.Player2);
+                                    GameStream.DispatchEvent(GameStreamEvent.FromTrash, Players.Player2);
 
                                     var p2Status = CheckWin(Player2Progress);
                                     switch (p2Status)
                                     {
                                         case WinType.Lose:
-                                            GameStream.DispatchEvent(GameStreamEvent.BlockKeyboard, new MessPack {MessType = MessTypes.Good, Player = Players.Player2});
+                                            GameStream.DispatchEvent(GameStreamEvent.ViewMessage, new MessPack {MessType = MessTypes.Good, Player = Players.Player2});
                                             break;
                                         case WinType.Win:
-                                            GameStream.DispatchEvent(GameStreamEvent.BlockKeyboard, new MessPack {MessType = MessTypes.YouWon, Player = Players.Player2});
-                                            GameStream.DispatchEvent(GameStreamEvent.FruitDropped, Players.Player2);
+                                            GameStream.DispatchEvent(GameStreamEvent.ViewMessage, new MessPack {MessType = MessTypes.YouWon, Player = Players.Player2});
+                                            GameStream.DispatchEvent(GameStreamEvent.GameOver, Players.Player2);
                                             break;
                                         case WinType.WinTrashOn:
-                                            GameStream.DispatchEvent(GameStreamEvent.BlockKeyboard, new MessPack {MessType = MessTypes.Good, Player = Players.Player2});
+                                            GameStream.DispatchEvent(GameStreamEvent.ViewMessage, new MessPack {MessType = MessTypes.Good, Player = Players.Player2});
                                             break;
                                     }
                                 }
                                 else
                                 {
-                                    GameStream.DispatchEvent(GameStreamEvent.BlockKeyboard, new MessPack {MessType = MessTypes.TooLate, Player = Players.Player2});
+                                    GameStream.DispatchEvent(GameStreamEvent.ViewMessage, new MessPack {MessType = MessTypes.TooLate, Player = Players.Player2});
                                 }
                             }
                             else
                             {
-                                if (!_player1Press) GameStream.DispatchEvent(GameStreamEvent.BlockKeyboard, new MessPack {MessType = MessTypes.YouFailed, Player = Players.Player2});
+                                if (!_player1Press) GameStream.DispatchEvent(GameStreamEvent.ViewMessage, new MessPack {MessType = MessTypes.YouFailed, Player = Players.Player2});
                             }
                         }
                         else if (_currentCard.DataFood.ElementAt(0).Key == FoodType.Rat)
@@ -360,28 +360,28 @@ namespace Customer.Kid.Model.Logic
                                 if (dropFood != FoodType.Empty)
                                     Player1Progress.HoldedFood[dropFood] = false;
 
-                                GameStream.DispatchEvent(GameStreamEvent.RatDropFood, new RatPack { Player = Players.Player2, Food = dropFood });
-                                GameStream.DispatchEvent(GameStreamEvent.BlockKeyboard, new MessPack { MessType = MessTypes.YouFailed, Player = Players.Player2 });
+                                GameStream.DispatchEvent(GameStreamEvent.Rat, new RatPack { Player = Players.Player2, Food = dropFood });
+                                GameStream.DispatchEvent(GameStreamEvent.ViewMessage, new MessPack { MessType = MessTypes.YouFailed, Player = Players.Player2 });
                             }
                             else
                             {
-                                GameStream.DispatchEvent(GameStreamEvent.BlockKeyboard, new MessPack { MessType = MessTypes.TooLate, Player = Players.Player2 });
+                                GameStream.DispatchEvent(GameStreamEvent.ViewMessage, new MessPack { MessType = MessTypes.TooLate, Player = Players.Player2 });
                             }
                         }
                         else
                         {
                             Player2Progress.InTrash.Add(_currentCard.DataFood.ElementAt(0).Value);
 
-                            GameStream.DispatchEvent(GameStreamEvent.AddedToPlayerTrash, new TrashPack {Player = Players.Player2, UpdatedCount = Player2Progress.InTrash.Count});
+                            GameStream.DispatchEvent(GameStreamEvent.ToTrash, new TrashPack {Player = Players.Player2, UpdatedCount = Player2Progress.InTrash.Count});
 
                             if (Player2Progress.InTrash.Count >= 4)
                             {
-                                GameStream.DispatchEvent(GameStreamEvent.BlockKeyboard, new MessPack {MessType = MessTypes.ToManyTrash, Player = Players.Player2});
-                                GameStream.DispatchEvent(GameStreamEvent.FruitDropped, Players.Player1);
+                                GameStream.DispatchEvent(GameStreamEvent.ViewMessage, new MessPack {MessType = MessTypes.ToManyTrash, Player = Players.Player2});
+                                GameStream.DispatchEvent(GameStreamEvent.GameOver, Players.Player1);
                             }
                             else
                             {
-                                GameStream.DispatchEvent(GameStreamEvent.BlockKeyboard,
+                                GameStream.DispatchEvent(GameStreamEvent.ViewMessage,
                                     new MessPack {MessType = _currentCard.GoodFood ? MessTypes.AlreadyHave : MessTypes.Trash, Player = Players.Player2});
                             }
                         }
@@ -457,10 +457,10 @@ namespace Customer.Kid.Model.Logic
                 _mysteryBoxPlayer1.Deactivate(ResultType.Equal, null);
                 _mysteryBoxPlayer2.Deactivate(ResultType.Equal, null);
 
-                GameStream.DispatchEvent(GameStreamEvent.BlockKeyboard, new MessPack {MessType = MessTypes.DeadHeat, Player = Players.Player1});
-                GameStream.DispatchEvent(GameStreamEvent.BlockKeyboard, new MessPack {MessType = MessTypes.DeadHeat, Player = Players.Player2});
+                GameStream.DispatchEvent(GameStreamEvent.ViewMessage, new MessPack {MessType = MessTypes.DeadHeat, Player = Players.Player1});
+                GameStream.DispatchEvent(GameStreamEvent.ViewMessage, new MessPack {MessType = MessTypes.DeadHeat, Player = Players.Player2});
 
-                GameStream.DispatchEvent(GameStreamEvent.ActivateGameTimer, 1.0f);
+                GameStream.DispatchEvent(GameStreamEvent.OnMysteryBoxDone, 1.0f);
                 return;
             }
             else if (_mysteryBoxPlayer1.TouchCount > _mysteryBoxPlayer2.TouchCount)
@@ -473,7 +473,7 @@ namespace Customer.Kid.Model.Logic
                 _mysteryBoxPlayer2.Deactivate(ResultType.Lose, null);
 
                 // The loser is blocked with the same message a late presser gets.
-                GameStream.DispatchEvent(GameStreamEvent.BlockKeyboard, new MessPack {MessType = MessTypes.TooLate, Player = Players.Player2});
+                GameStream.DispatchEvent(GameStreamEvent.ViewMessage, new MessPack {MessType = MessTypes.TooLate, Player = Players.Player2});
 
                 // Stored in a field because the timer callback takes no arguments.
                 _mysteryBoxWinner = Players.Player1;
@@ -490,7 +490,7 @@ namespace Customer.Kid.Model.Logic
                 _mysteryBoxPlayer2.Deactivate(ResultType.Win, _currentCard);
                 _mysteryBoxPlayer1.Deactivate(ResultType.Lose, null);
 
-                GameStream.DispatchEvent(GameStreamEvent.BlockKeyboard, new MessPack {MessType = MessTypes.TooLate, Player = Players.Player1});
+                GameStream.DispatchEvent(GameStreamEvent.ViewMessage, new MessPack {MessType = MessTypes.TooLate, Player = Players.Player1});
 
                 _mysteryBoxWinner = Players.Player2;
 
@@ -499,7 +499,7 @@ namespace Customer.Kid.Model.Logic
 
             // Only reached when there is a winner. The 2-second timer gives the 1-second delayed
             // press time to finish first.
-            GameStream.DispatchEvent(GameStreamEvent.ActivateGameTimer, 2.0f);
+            GameStream.DispatchEvent(GameStreamEvent.OnMysteryBoxDone, TimeDelayPlayerMysteryBoxSuccess);
         }
 
         /// <summary>

@@ -63,7 +63,7 @@ namespace Customer.Slob.Model.Logic
             _currentCard = CardGenerator.Generate();
             _player1Press = false;
             _player2Press = false;
-            GameStream.DispatchEvent(GameStreamEvent.UpdateCurrentCard, _currentCard);
+            GameStream.DispatchEvent(GameStreamEvent.CreateCard, _currentCard);
 
 
             // Открытие предметов у игроков
@@ -112,7 +112,7 @@ namespace Customer.Slob.Model.Logic
             // from either player, only starts the duel and changes no state.
             if (_currentCard.DataFood.ElementAt(0).Key == FoodType.MysteryBox) //муха анонимно забирает жука
             {
-                GameStream.DispatchEvent(GameStreamEvent.SendFlyTascToFly, null);
+                GameStream.DispatchEvent(GameStreamEvent.OnMysteryBox, null);
                 return;
             }
 
@@ -135,7 +135,7 @@ namespace Customer.Slob.Model.Logic
                             if (!_player2Press)
                             {
                                 GameProgress.Player1Progress.HoldedFood[_currentCard.DataFood.ElementAt(0).Key] = true; // отмечаем что держим
-                                GameStream.DispatchEvent(GameStreamEvent.StartTimerFill, new ChecksPack()
+                                GameStream.DispatchEvent(GameStreamEvent.SetCheckImages, new ChecksPack()
                                 {
                                     Food = _currentCard.DataFood.ElementAt(0).Key,
                                     Player = Players.Player1
@@ -153,13 +153,13 @@ namespace Customer.Slob.Model.Logic
                                             MessType = MessTypes.YouWon,
                                             Player = Players.Player1
                                         });
-                                        GameStream.DispatchEvent(GameStreamEvent.DelayedCardGenerating, Players.Player1);
+                                        GameStream.DispatchEvent(GameStreamEvent.GameOver, Players.Player1);
                                         break;
                                     // The player holds every food but still has trash, so this
                                     // only reports progress. The round goes on until the trash is
                                     // cleared.
                                     case WinType.WinTrashOn:
-                                        GameStream.DispatchEvent(GameStreamEvent.PlayerFillProgress, Players.Player1);
+                                        GameStream.DispatchEvent(GameStreamEvent.ViewWarning, Players.Player1);
                                         break;
                                     case WinType.Lose:
                                         GameStream.DispatchEvent(GameStreamEvent.MessToPlayer, new MessPack()
@@ -191,7 +191,7 @@ namespace Customer.Slob.Model.Logic
                             if (!_player2Press)
                             {
                                 GameProgress.Player1Progress.InTrash.Clear();
-                                GameStream.DispatchEvent(GameStreamEvent.TrashClear, Players.Player1);
+                                GameStream.DispatchEvent(GameStreamEvent.FromTrash, Players.Player1);
 
                                 // After clearing, the result can only be Win or Lose, since the
                                 // trash is now empty. A Lose shows Good.
@@ -203,7 +203,7 @@ namespace Customer.Slob.Model.Logic
                                         MessType = MessTypes.YouWon,
                                         Player = Players.Player1
                                     });
-                                    GameStream.DispatchEvent(GameStreamEvent.DelayedCardGenerating, Players.Player1);
+                                    GameStream.DispatchEvent(GameStreamEvent.GameOver, Players.Player1);
                                 }
                                 else
                                 {
@@ -246,7 +246,7 @@ namespace Customer.Slob.Model.Logic
                             {
                                 // This takes the last held food in the dictionary's enumeration
                                 // order. If player 2 holds nothing, the value stays Empty, nothing
-                                // is removed, and TakedSomething still goes out with Empty.
+                                // is removed, and Rat still goes out with Empty.
                                 var foodType = FoodType.Empty;
                                 foreach (var item in GameProgress.Player2Progress.HoldedFood
                                     .Where(item => item.Value))
@@ -255,7 +255,7 @@ namespace Customer.Slob.Model.Logic
                                 if (foodType != FoodType.Empty) // у 2 отбираем пидражку
                                     GameProgress.Player2Progress.HoldedFood[foodType] = false;
 
-                                GameStream.DispatchEvent(GameStreamEvent.TakedSomething, new RatPack() // кинулся в игрока 2, по визуалу показываем
+                                GameStream.DispatchEvent(GameStreamEvent.Rat, new RatPack() // кинулся в игрока 2, по визуалу показываем
                                 {
                                     Player = Players.Player1,
                                     Food = foodType
@@ -296,7 +296,7 @@ namespace Customer.Slob.Model.Logic
                                         // it.
                                         GameProgress.Player1Progress.HoldedFood[_currentCard.HandPack.Player1TakeFromPlayer2] = true;
                                         GameProgress.Player2Progress.HoldedFood[_currentCard.HandPack.Player1TakeFromPlayer2] = false;
-                                        GameStream.DispatchEvent(GameStreamEvent.AnimateRayMeleeBox, new HandPackGameSend()
+                                        GameStream.DispatchEvent(GameStreamEvent.OnHand, new HandPackGameSend()
                                         {
                                             Player = Players.Player1,
                                             HandPackage = _currentCard.HandPack
@@ -325,7 +325,7 @@ namespace Customer.Slob.Model.Logic
                             {
                                 // копим в стек
                                 GameProgress.Player1Progress.InTrash.Add(_currentCard.DataFood.ElementAt(0).Value);
-                                GameStream.DispatchEvent(GameStreamEvent.TrashUpdated, new TrashPack()
+                                GameStream.DispatchEvent(GameStreamEvent.ToTrash, new TrashPack()
                                 {
                                     Player = Players.Player1,
                                     UpdatedCount = GameProgress.Player1Progress.InTrash.Count
@@ -343,7 +343,7 @@ namespace Customer.Slob.Model.Logic
                                     });
                                     // Note that the opponent is passed here, not the player who
                                     // overfilled.
-                                    GameStream.DispatchEvent(GameStreamEvent.DelayedCardGenerating, Players.Player2);
+                                    GameStream.DispatchEvent(GameStreamEvent.GameOver, Players.Player2);
                                 }
                                 else
                                 {
@@ -375,7 +375,7 @@ namespace Customer.Slob.Model.Logic
                             if (!_player1Press)
                             {
                                 GameProgress.Player2Progress.HoldedFood[_currentCard.DataFood.ElementAt(0).Key] = true; // отмечаем что держим
-                                GameStream.DispatchEvent(GameStreamEvent.StartTimerFill, new ChecksPack()
+                                GameStream.DispatchEvent(GameStreamEvent.SetCheckImages, new ChecksPack()
                                 {
                                     Food = _currentCard.DataFood.ElementAt(0).Key,
                                     Player = Players.Player2
@@ -390,10 +390,10 @@ namespace Customer.Slob.Model.Logic
                                             MessType = MessTypes.YouWon,
                                             Player = Players.Player2
                                         });
-                                        GameStream.DispatchEvent(GameStreamEvent.DelayedCardGenerating, Players.Player2);
+                                        GameStream.DispatchEvent(GameStreamEvent.GameOver, Players.Player2);
                                         break;
                                     case WinType.WinTrashOn:
-                                        GameStream.DispatchEvent(GameStreamEvent.PlayerFillProgress, Players.Player2);
+                                        GameStream.DispatchEvent(GameStreamEvent.ViewWarning, Players.Player2);
                                         break;
                                     case WinType.Lose:
                                         GameStream.DispatchEvent(GameStreamEvent.MessToPlayer, new MessPack()
@@ -425,7 +425,7 @@ namespace Customer.Slob.Model.Logic
                             if (!_player1Press)
                             {
                                 GameProgress.Player2Progress.InTrash.Clear();
-                                GameStream.DispatchEvent(GameStreamEvent.TrashClear, Players.Player2);
+                                GameStream.DispatchEvent(GameStreamEvent.FromTrash, Players.Player2);
 
                                 var won2 = CheckWin(GameProgress.Player2Progress);
                                 if (won2 == WinType.Win)
@@ -435,7 +435,7 @@ namespace Customer.Slob.Model.Logic
                                         MessType = MessTypes.YouWon,
                                         Player = Players.Player2
                                     });
-                                    GameStream.DispatchEvent(GameStreamEvent.DelayedCardGenerating, Players.Player2);
+                                    GameStream.DispatchEvent(GameStreamEvent.GameOver, Players.Player2);
                                 }
                                 else
                                 {
@@ -485,7 +485,7 @@ namespace Customer.Slob.Model.Logic
                                 if (foodType != FoodType.Empty) // у 1 отбираем пидражку
                                     GameProgress.Player1Progress.HoldedFood[foodType] = false;
 
-                                GameStream.DispatchEvent(GameStreamEvent.TakedSomething, new RatPack() // кинулся в игрока 1, по визуалу показываем
+                                GameStream.DispatchEvent(GameStreamEvent.Rat, new RatPack() // кинулся в игрока 1, по визуалу показываем
                                 {
                                     Player = Players.Player2,
                                     Food = foodType
@@ -519,7 +519,7 @@ namespace Customer.Slob.Model.Logic
                                     {
                                         GameProgress.Player2Progress.HoldedFood[_currentCard.HandPack.Player2TakeFromPlayer1] = true;
                                         GameProgress.Player1Progress.HoldedFood[_currentCard.HandPack.Player2TakeFromPlayer1] = false;
-                                        GameStream.DispatchEvent(GameStreamEvent.AnimateRayMeleeBox, new HandPackGameSend()
+                                        GameStream.DispatchEvent(GameStreamEvent.OnHand, new HandPackGameSend()
                                         {
                                             Player = Players.Player2,
                                             HandPackage = _currentCard.HandPack
@@ -545,7 +545,7 @@ namespace Customer.Slob.Model.Logic
                             {
                                 // копим в стек
                                 GameProgress.Player2Progress.InTrash.Add(_currentCard.DataFood.ElementAt(0).Value);
-                                GameStream.DispatchEvent(GameStreamEvent.TrashUpdated, new TrashPack()
+                                GameStream.DispatchEvent(GameStreamEvent.ToTrash, new TrashPack()
                                 {
                                     Player = Players.Player2,
                                     UpdatedCount = GameProgress.Player2Progress.InTrash.Count
@@ -560,7 +560,7 @@ namespace Customer.Slob.Model.Logic
                                         MessType = MessTypes.ToManyTrash,
                                         Player = Players.Player2
                                     });
-                                    GameStream.DispatchEvent(GameStreamEvent.DelayedCardGenerating, Players.Player1);
+                                    GameStream.DispatchEvent(GameStreamEvent.GameOver, Players.Player1);
                                 }
                                 else
                                 {
@@ -615,17 +615,17 @@ namespace Customer.Slob.Model.Logic
                             MessType = MessTypes.YouWon,
                             Player = Players.Player1
                         });
-                        GameStream.DispatchEvent(GameStreamEvent.DelayedCardGenerating, Players.Player1);
+                        GameStream.DispatchEvent(GameStreamEvent.GameOver, Players.Player1);
                         break;
 
                     case WinType.WinTrashOn:
-                        GameStream.DispatchEvent(GameStreamEvent.PlayerFillProgress, Players.Player1);
+                        GameStream.DispatchEvent(GameStreamEvent.ViewWarning, Players.Player1);
                         // The fade level 0.8 is shared with the Lose case below.
-                        GameStream.DispatchEvent(GameStreamEvent.ShowHideImageFade, 0.8f);
+                        GameStream.DispatchEvent(GameStreamEvent.GenerateNextCard, 0.8f);
                         break;
 
                     case WinType.Lose:
-                        GameStream.DispatchEvent(GameStreamEvent.ShowHideImageFade, 0.8f);
+                        GameStream.DispatchEvent(GameStreamEvent.GenerateNextCard, 0.8f);
                         break;
                 }
             
@@ -638,16 +638,16 @@ namespace Customer.Slob.Model.Logic
                             MessType = MessTypes.YouWon,
                             Player = Players.Player2
                         });
-                        GameStream.DispatchEvent(GameStreamEvent.DelayedCardGenerating, Players.Player2);
+                        GameStream.DispatchEvent(GameStreamEvent.GameOver, Players.Player2);
                         break;
 
                     case WinType.WinTrashOn:
-                        GameStream.DispatchEvent(GameStreamEvent.PlayerFillProgress, Players.Player2);
-                        GameStream.DispatchEvent(GameStreamEvent.ShowHideImageFade, 0.8f);
+                        GameStream.DispatchEvent(GameStreamEvent.ViewWarning, Players.Player2);
+                        GameStream.DispatchEvent(GameStreamEvent.GenerateNextCard, 0.8f);
                         break;
 
                     case WinType.Lose:
-                        GameStream.DispatchEvent(GameStreamEvent.ShowHideImageFade, 0.8f);
+                        GameStream.DispatchEvent(GameStreamEvent.GenerateNextCard, 0.8f);
                         break;
                 }
         }
@@ -689,8 +689,8 @@ namespace Customer.Slob.Model.Logic
 
         /// <summary>
         /// This settles the duel by comparing touch counts. On equal counts, which includes both
-        /// counts being zero, both boxes close with no result, a DeadHeat goes to both players, and the
-        /// method returns before the TopImageChange value used for a decided duel.
+        /// counts being zero, both boxes close with no result, both players get DeadHeat, and the
+        /// method returns before the OnMysteryBoxDone delay used for a decided duel.
         /// </summary>
         internal void StopMysteryBox()
         {
@@ -711,7 +711,7 @@ namespace Customer.Slob.Model.Logic
                     Player = Players.Player2
                 });
 
-                GameStream.DispatchEvent(GameStreamEvent.TopImageChange, 1f);
+                GameStream.DispatchEvent(GameStreamEvent.OnMysteryBoxDone, 1f);
                 return;
             }
             else if (_mysteryBoxPlayer1.TouchCount > _mysteryBoxPlayer2.TouchCount)
@@ -751,7 +751,7 @@ namespace Customer.Slob.Model.Logic
 
             // This is reached only when the duel had a winner. A draw returns earlier with its own
             // value.
-            GameStream.DispatchEvent(GameStreamEvent.TopImageChange, 2f);
+            GameStream.DispatchEvent(GameStreamEvent.OnMysteryBoxDone, GameProgress.TimeDelayPlayerMysteryBoxSuccess);
         }
         
 

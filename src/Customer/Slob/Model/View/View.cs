@@ -47,11 +47,11 @@ namespace Customer.Slob.Model.View {
             plCard2.transform.parent = _viewPack.Player2Area.transform;
             plCard2.transform.localEulerAngles = new Vector3(0, 0, 0);
             plCard2.transform.localPosition = generatedCard.DataFood.ElementAt(0).Key == FoodType.BadFood ? new Vector3(0, -20, 0) : Vector3.zero;
-            GameStream.DispatchEvent(GameStreamEvent.CreateNewCardsDone, TimeGenerateDelay);
+            GameStream.DispatchEvent(GameStreamEvent.CardsReady, TimeGenerateDelay);
         }
 
         internal void DownCard() {
-            GameStream.DispatchEvent(GameStreamEvent.ViewAction, true);
+            GameStream.DispatchEvent(GameStreamEvent.BlockInput, true);
             var player1Card = _viewPack.Player1Area.childCount > 0 ? _viewPack.Player1Area.GetChild(0) : null;
             var player2Card = _viewPack.Player2Area.childCount > 0 ? _viewPack.Player2Area.GetChild(0) : null;
             if (player1Card != null) {
@@ -63,9 +63,9 @@ namespace Customer.Slob.Model.View {
                 UnityEngine.Object.Destroy(player2Card.gameObject);
             }
             // While a steal is still being animated, no new cards are requested. OnHand clears
-            // this flag and reports MoveChecksDone when it finishes.
+            // this flag and reports OnHandDone when it finishes.
             if (!_handAction) {
-                GameStream.DispatchEvent(GameStreamEvent.GenerateNewCards, 0.8f + _bonusTime);
+                GameStream.DispatchEvent(GameStreamEvent.GenerateNextCard, 0.8f + _bonusTime);
             }
             // The delay added after a card is collected is reset for the next round.
             _bonusTime = 0;
@@ -331,7 +331,7 @@ namespace Customer.Slob.Model.View {
                     checkToPutt.GetComponent<SpriteRenderer>().color = show;
                     checkToTake.localPosition = remCheckPos;
                     _handAction = false;
-                    GameStream.DispatchEvent(GameStreamEvent.MoveChecksDone, handPackGameSend.Player);
+                    GameStream.DispatchEvent(GameStreamEvent.OnHandDone, handPackGameSend.Player);
                 })));
             })));
         }
@@ -341,7 +341,7 @@ namespace Customer.Slob.Model.View {
         /// passes both on to the game.
         /// </summary>
         internal void GetMysteryBox() {
-            GameStream.DispatchEvent(GameStreamEvent.MysteryBox, new MysteryBoxPack() {
+            GameStream.DispatchEvent(GameStreamEvent.GetMysteryBox, new MysteryBoxPack() {
                 box1 = _viewPack.Player1Area.GetChild(0).GetComponent<MysteryBox>(),
                 box2 = _viewPack.Player2Area.GetChild(0).GetComponent<MysteryBox>(),
             });
