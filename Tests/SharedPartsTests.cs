@@ -11,7 +11,7 @@ using UnityEngine;
 using Xunit;
 using static Play;
 
-/// <summary>The shared parts the jobs rest on, through their public calls.</summary>
+/// <summary>The shared parts the game rests on, through their public calls.</summary>
 public class SharedPartsTests
 {
     [Fact]

@@ -8,8 +8,8 @@ using UnityEngine;
 using Xunit;
 using static Play;
 
-/// <summary>The jobs of the game, each run from the Player's scenes, frames and touches.</summary>
-public class JobTests
+/// <summary>What the players do in the game, each run from the Player's scenes, frames and touches.</summary>
+public class GameTests
 {
     static bool Dealt()
     {
